@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public class EventTriggerOnDisable : MonoBehaviour
+{
+    [SerializeField] private UnityEvent onDisable;
+
+    private void OnDisable()
+    {
+        onDisable.Invoke();
+    }
+}
