@@ -91,7 +91,7 @@ public class DebugGameService : MonoBehaviour, IGameService
         p.RespawnCharge = debug.player.respawnCharge;
         p.AbilityCharge = debug.player.abilityCharge;
         p.HasRealMoneyPayment = false;
-        p.RateAppPhase = RateAppPhase.NotShown;
+        p.RateAppPhase = RateAppPhase.Idle;
         return p;
     }
 

@@ -1,0 +1,140 @@
+// Stand-in for the game engine's platform services (Time, Input, Screen, Cursor, Application, Debug, SystemInfo), driven by the Host.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine {
+public static class Time {
+    internal static double timeD, unscaledD;
+    public static float time => (float)timeD;
+    public static float unscaledTime => (float)unscaledD;
+    public static float realtimeSinceStartup => (float)unscaledD;
+    public static float deltaTime { get; private set; }
+    public static float unscaledDeltaTime { get; private set; }
+    public static float timeScale { get; set; } = 1f;
+    public static int frameCount { get; private set; }
+    internal static void Advance() {
+        unscaledDeltaTime = Host.FrameTime; deltaTime = Host.FrameTime * timeScale;
+        timeD += deltaTime; unscaledD += unscaledDeltaTime; frameCount++;
+    }
+    internal static void Reset() { timeD = unscaledD = 0; deltaTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; }
+}
+
+public static class Input {
+    // held state as the host sets it; the state seen during a frame and its down/up edges are fixed at the frame's start
+    internal sealed class States<T> {
+        readonly HashSet<T> set = new HashSet<T>();
+        HashSet<T> now = new HashSet<T>(), before = new HashSet<T>();
+        internal void Set(T k, bool down) { if (down) set.Add(k); else set.Remove(k); }
+        internal void Begin() { before = now; now = new HashSet<T>(set); }
+        internal void Clear() { set.Clear(); now.Clear(); before.Clear(); }
+        internal bool Held(T k) => now.Contains(k);
+        internal bool Down(T k) => now.Contains(k) && !before.Contains(k);
+        internal bool Up(T k) => !now.Contains(k) && before.Contains(k);
+    }
+    internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+    internal static readonly States<string> buttons = new States<string>();
+    internal static readonly States<KeyCode> keys = new States<KeyCode>();
+    internal static readonly States<int> mouse = new States<int>();
+    internal static void BeginFrame() { buttons.Begin(); keys.Begin(); mouse.Begin(); }
+    internal static void Reset() { axes.Clear(); buttons.Clear(); keys.Clear(); mouse.Clear(); }
+    public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
+    public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+    public static bool GetButton(string buttonName) => buttons.Held(buttonName);
+    public static bool GetButtonDown(string buttonName) => buttons.Down(buttonName);
+    public static bool GetButtonUp(string buttonName) => buttons.Up(buttonName);
+    public static bool GetKey(KeyCode key) => keys.Held(key);
+    public static bool GetKeyDown(KeyCode key) => keys.Down(key);
+    public static bool GetKeyUp(KeyCode key) => keys.Up(key);
+    public static bool GetMouseButton(int button) => mouse.Held(button);
+    public static bool GetMouseButtonDown(int button) => mouse.Down(button);
+    public static bool GetMouseButtonUp(int button) => mouse.Up(button);
+}
+
+public enum KeyCode {
+    None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+    Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+    A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
+    UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+    RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+    Mouse0 = 323, Mouse1, Mouse2
+}
+
+public static class Screen {
+    public static int width { get; internal set; } = 1280;
+    public static int height { get; internal set; } = 720;
+    public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+}
+public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+public enum CursorLockMode { None, Locked, Confined }
+public static class Cursor {
+    public static CursorLockMode lockState { get; set; }
+}
+
+public enum LogType { Error, Assert, Warning, Log, Exception }
+public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Russian = 30, Spanish = 34, Unknown = 42 }
+
+public static class Application {
+    public delegate void LogCallback(string condition, string stackTrace, LogType type);
+    public static event LogCallback logMessageReceived;
+    static int raising;
+    internal static void Raise(string condition, string stackTrace, LogType type) {
+        if (raising > 2) return;
+        raising++;
+        try { logMessageReceived?.Invoke(condition, stackTrace, type); } finally { raising--; }
+    }
+    internal static void Reset() { logMessageReceived = null; }
+    public static string version => "1.0";
+    public static string identifier => "com.standin.game";
+    public static bool isMobilePlatform => false;
+    public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+    public static void Quit() => Debug.Log("Application.Quit");
+}
+
+public class Debug {
+    public static bool isDebugBuild => Host.IsDebugBuild;
+    static void Write(LogType type, object message, string stackTrace = "") {
+        var text = message?.ToString() ?? "Null";
+        Console.WriteLine(type == LogType.Log ? text : type + ": " + text + (type == LogType.Exception ? "\n" + stackTrace : ""));
+        Application.Raise(text, stackTrace, type);
+    }
+    static string F(string format, object[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
+    public static void Log(object message) => Write(LogType.Log, message);
+    public static void Log(object message, Object context) => Write(LogType.Log, message);
+    public static void LogFormat(string format, params object[] args) => Write(LogType.Log, F(format, args));
+    public static void LogWarning(object message) => Write(LogType.Warning, message);
+    public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
+    public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, F(format, args));
+    public static void LogError(object message) => Write(LogType.Error, message);
+    public static void LogError(object message, Object context) => Write(LogType.Error, message);
+    public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, F(format, args));
+    public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+    public static void LogException(Exception exception, Object context) => LogException(exception);
+    public static void DrawLine(Vector3 start, Vector3 end) { }
+    public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0, bool depthTest = true) { }
+    public static void DrawRay(Vector3 start, Vector3 dir) { }
+    public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0, bool depthTest = true) { }
+}
+
+public static class SystemInfo {
+    static string id;
+    // stable on one machine: a hash of the machine id (or of the machine and user names)
+    public static string deviceUniqueIdentifier => id ??= Hash(File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName + "/" + Environment.UserName);
+    static string Hash(string s) => Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(s))).ToLowerInvariant();
+    public static string deviceModel => "Stand-in PC (" + System.Runtime.InteropServices.RuntimeInformation.OSDescription + ")";
+}
+}
+
+namespace UnityEngine.Assertions {
+public class AssertionException : Exception { public AssertionException(string message, string userMessage) : base(userMessage == null ? message : message + " " + userMessage) { } }
+public static class Assert {
+    static void Fail(string m, string u) => throw new AssertionException(m, u);
+    public static void IsTrue(bool condition, string message = null) { if (!condition) Fail("Value was False", message); }
+    public static void IsNotNull(object value, string message = null) { if (value == null || value is Object o && !o) Fail("Value was Null", message); }
+    public static void AreEqual<T>(T expected, T actual, string message = null) { if (!EqualityComparer<T>.Default.Equals(expected, actual)) Fail("Values are not equal. Expected: " + expected + " == " + actual, message); }
+}
+}

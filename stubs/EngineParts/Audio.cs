@@ -1,0 +1,66 @@
+// Stand-in for the game engine's audio (AudioClip, AudioSource, AudioListener) and ParticleSystem: no sound or particles, only their timing by Time.time.
+using System;
+
+namespace UnityEngine {
+public class AudioClip : Object {
+    AudioClip() { }
+    public float length { get; private set; }
+    public int samples { get; private set; }
+    public int channels { get; private set; }
+    public int frequency { get; private set; }
+    public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+        new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
+    // Stand-in's own: a clip of the given length in seconds.
+    public static AudioClip Create(string name, float length) {
+        var c = Create(name, (int)Math.Round(length * 44100), 1, 44100, false);
+        c.length = length;
+        return c;
+    }
+}
+
+public class AudioListener : Behaviour {
+    public static float volume { get; set; } = 1;
+}
+
+public class AudioSource : Behaviour {
+    [field: SerializeField] public AudioClip clip { get; set; }
+    [field: SerializeField] public float volume { get; set; } = 1;
+    [field: SerializeField] public float pitch { get; set; } = 1;
+    [field: SerializeField] public bool loop { get; set; }
+    [field: SerializeField] public bool mute { get; set; }
+    [field: SerializeField] public bool playOnAwake { get; set; } = true;
+    float clipEnd = float.NegativeInfinity, shotsEnd = float.NegativeInfinity;
+
+    float EndOf(AudioClip c) => Time.time + c.length / Math.Max(Math.Abs(pitch), 0.01f);
+    public void Play() { if (clip != null) clipEnd = loop ? float.PositiveInfinity : EndOf(clip); }
+    public void PlayOneShot(AudioClip clip, float volumeScale = 1) { if (clip != null) shotsEnd = Math.Max(shotsEnd, EndOf(clip)); }
+    public void Stop() { clipEnd = shotsEnd = float.NegativeInfinity; }
+    public bool isPlaying => enabled && gameObject.activeInHierarchy && Time.time < Math.Max(clipEnd, shotsEnd);
+    void OnEnable() { if (playOnAwake) Play(); }
+    void OnDisable() => Stop();
+}
+
+public class ParticleSystem : Component {
+    [SerializeField] float m_Duration = 5;
+    [SerializeField] bool m_Loop = true;
+    bool playing; float start, stoppedTime;
+
+    public struct MainModule {
+        readonly ParticleSystem ps;
+        internal MainModule(ParticleSystem ps) { this.ps = ps; }
+        public float duration { get => ps.m_Duration; set => ps.m_Duration = value; }
+        public bool loop { get => ps.m_Loop; set => ps.m_Loop = value; }
+    }
+    public MainModule main => new MainModule(this);
+
+    public bool isPlaying => playing && gameObject.activeInHierarchy && (m_Loop || Time.time - start < m_Duration);
+    public float time {
+        get { if (!isPlaying) return playing ? m_Duration : stoppedTime; float t = Time.time - start; return m_Loop ? t % m_Duration : t; }
+        set { if (isPlaying) start = Time.time - value; else stoppedTime = value; }
+    }
+    public void Play(bool withChildren = true) { foreach (var p in Systems(withChildren)) if (!p.isPlaying) { p.start = Time.time - p.stoppedTime; p.stoppedTime = 0; p.playing = true; } }
+    public void Stop(bool withChildren = true) { foreach (var p in Systems(withChildren)) { p.playing = false; p.stoppedTime = 0; } }
+    public void Clear(bool withChildren = true) { }
+    ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
+}
+}
