@@ -97,7 +97,7 @@ public class Animator : Behaviour {
     // Each frame (from Physics.Step): OnAnimatorIK(0) to the behaviours of every live animator's object.
     internal static void StepAll() {
         foreach (var a in FindObjectsOfType<Animator>())
-            if (a != null && a.enabled && a.gameObject.activeInHierarchy) Messages.Send(a.gameObject, "OnAnimatorIK", 0);
+            if (a != null && a.enabled && a.gameObject.activeInHierarchy) Host.SendMessageToObject(a.gameObject, "OnAnimatorIK", 0);
     }
 }
 }

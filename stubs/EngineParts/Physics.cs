@@ -1,7 +1,6 @@
 // Stand-in for the game engine's physics (Physics queries, colliders, Rigidbody, CharacterController, RaycastHit, Collision): plain boxes, spheres and upright capsules, ground plane at y = 0.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine {
 [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
@@ -154,7 +153,10 @@ public class Rigidbody : Component {
         for (int i = 0; i < n && motion != Vector3.zero; i++) {
             var from = transform.position; transform.position = from + motion / n;
             foreach (var c in world) if (!own.Contains(c) && !inside.Contains(c) && Hits(own, c)) now.Add(c);
-            if (now.Count > 0) { transform.position = from; velocity = Vector3.zero; break; }
+            if (now.Count == 0) continue;
+            float lo = 0, hi = 1; // back off to just before the touch
+            for (int k = 0; k < 12; k++) { float mid = (lo + hi) / 2; transform.position = from + motion / n * mid; if (Blocked(own, world, inside)) hi = mid; else lo = mid; }
+            transform.position = from + motion / n * lo; velocity = Vector3.zero; break;
         }
         float bottom = transform.position.y;
         foreach (var c in own) if (c.Live && c.GetShape() is Shape s) bottom = Math.Min(bottom, s.Min.y - s.R);
@@ -163,10 +165,14 @@ public class Rigidbody : Component {
         var mine = own.Count > 0 ? own[0] : null;
         foreach (var c in now) {
             if (touching.Contains(c)) continue;
-            Messages.Send(gameObject, "OnCollisionEnter", new Collision(c, hitVel));
-            if (mine != null) Messages.Send(c.gameObject, "OnCollisionEnter", new Collision(mine, -hitVel));
+            Host.SendMessageToObject(gameObject, "OnCollisionEnter", new Collision(c, hitVel));
+            if (mine != null) Host.SendMessageToObject(c.gameObject, "OnCollisionEnter", new Collision(mine, -hitVel));
         }
         touching = now;
+    }
+    static bool Blocked(List<Collider> own, Collider[] world, HashSet<Collider> inside) {
+        foreach (var c in world) if (!own.Contains(c) && !inside.Contains(c) && Hits(own, c)) return true;
+        return false;
     }
     static bool Hits(List<Collider> own, Collider other) {
         if (!(other.GetShape() is Shape o)) return false;
@@ -219,20 +225,6 @@ public static class Physics {
     public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers) {
         var ball = Shape.Capsule(position, radius, 0);
         return Array.FindAll(Live(layerMask), c => c.GetShape() is Shape s && s.Overlaps(ball));
-    }
-}
-
-// Sends a message by name (any access) to the behaviours of one object; a method without parameters is called without the arguments.
-internal static class Messages {
-    internal static void Send(GameObject go, string name, params object[] args) {
-        foreach (var b in go.GetComponents<MonoBehaviour>())
-            for (var t = b.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
-                var m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (m == null) continue;
-                try { m.Invoke(b, m.GetParameters().Length == 0 ? null : args); }
-                catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
-                break;
-            }
     }
 }
 }

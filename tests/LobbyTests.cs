@@ -1,0 +1,89 @@
+using System.Linq;
+using GameAnalyticsSDK;
+using PlayFab;
+using PlayFab.ClientModels;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LobbyTests : TestWorld {
+    // Job 2.
+    [Fact]
+    public void Lobby_is_connected_and_its_balances_follow_the_profile() {
+        StartInLobby();
+        Assert.Equal(GameStage.Lobby, Game.My.Stage);
+        Assert.True(PhotonNetwork.connected);
+        var profile = Game.My.Service.Profile;
+        Assert.Equal(profile.Coins.ToString(), Text("Lobby/Coins"));
+        Assert.Equal(profile.RespawnCharge.ToString(), Text("Charges/Respawn"));
+        var ability = profile.AbilityCharge;
+        Assert.Equal(ability.ToString(), Text("Charges/Ability"));
+        Game.My.Service.ConsumeAbilityCharge(Ability.Grenade);
+        Assert.Equal((ability - 1).ToString(), Text("Charges/Ability"));
+    }
+
+    // Job 6.
+    [Fact]
+    public void Settings_load_and_save_the_local_prefs_and_switch_the_language_in_the_lobby() {
+        StartInLobby();
+        var prefs = LocalPrefs.Default;
+        Do("click Settings");
+        Assert.Equal(prefs.Volume, Find<Slider>("Volume").value);
+        var autoAim = Find<Toggle>("AutoAim");
+        Assert.Equal(prefs.AutoAim, autoAim.isOn);
+        Do("slide Volume 0.25");
+        Assert.Equal(0.25f, AudioListener.volume);
+        Do("click AutoAim");
+        Do("click Community");
+        Assert.Contains(Logs, m => m.Contains("OpenURL: https://example.com/community"));
+        Do("click SettingsWindow/Close");
+        Assert.Equal(autoAim.isOn, prefs.AutoAim);
+        Assert.Equal(autoAim.isOn ? 1 : 0, PlayerPrefs.GetInt("AutoAim"));
+        Assert.Equal(0.25f, PlayerPrefs.GetFloat("Volume"));
+
+        var lobby = Find<LobbyStarter>();
+        Do("click Settings");
+        Do("click Russian");
+        Assert.Equal(SystemLanguage.Russian, Locale.Language);
+        Assert.Equal((int)SystemLanguage.Russian, PlayerPrefs.GetInt("SelectedLanguage"));
+        Host.RunFrames(1);
+        Assert.NotSame(lobby, Find<LobbyStarter>()); // the lobby was reloaded in the new language
+    }
+
+    [Fact]
+    public void Language_is_locked_outside_the_lobby() {
+        StartInLobby();
+        Game.My.Stage = GameStage.Room;
+        Do("click Settings");
+        Assert.False(Find<Toggle>("Russian").interactable);
+        Commands.Run("click Russian");
+        Assert.Equal(SystemLanguage.English, Locale.Language);
+    }
+
+    [Fact]
+    public void Nickname_and_rate_app_phase_reach_the_back_end() {
+        StartInLobby();
+        var service = Game.My.Service;
+        var changed = 0;
+        service.NicknameChanged += () => changed++;
+        service.SetNickname("  Bob ");
+        Assert.Equal(("Bob", 1), (service.Profile.Nickname, changed));
+        service.SetRateAppPhase(RateAppPhase.MvpScreen);
+        service.SetRateAppPhase(RateAppPhase.Rated);
+        Assert.Contains("design Player:RateApp:MvpScreen", GameAnalytics.Events);
+        GetUserDataResult data = null;
+        PlayFabClientAPI.GetUserReadOnlyData(new GetUserDataRequest(), r => data = r, null);
+        Host.RunFrames(1);
+        Assert.Equal(("Bob", "Rated"), (data.Data["nickname"].Value, data.Data["rateAppPhase"].Value));
+    }
+    [Fact]
+    public void Locale_fills_placeholders_in_the_chosen_language_and_falls_back_to_the_id() {
+        // a name left without a value is ignored
+        var args = new[] { "coins", "250", "bonus_color", "00FF00", "bonus", "25", "unpaired" };
+        Assert.Equal("250 + <color=#00FF00>25</color> bonus", Locale.GetString("coins_pack_header", args));
+        Assert.Equal("{who} left", Locale.GetString("{who} left"));
+        Assert.Equal("Bob left", Locale.GetString("{who} left", "who", "Bob"));
+        Locale.SwitchLanguage(SystemLanguage.Russian);
+        Assert.Equal("250 + <color=#00FF00>25</color> бонус", Locale.GetString("coins_pack_header", args));
+    }
+}

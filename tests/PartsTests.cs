@@ -1,0 +1,106 @@
+using ExitGames.Client.Photon;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using Xunit;
+
+public class PartsTests : TestWorld {
+    // Job 15, with the host's clips: click and check 0.2 s, popup 0.5 s.
+    [Fact]
+    public void Ui_sounds_play_on_click_check_and_popup_but_not_for_a_locked_toggle() {
+        StartInLobby(debugServices: true);
+        var audio = UIAudio.Instance.GetComponent<AudioSource>();
+        Build.Button("SoundButton", null).gameObject.AddComponent<UISoundEffect>();
+        var toggle = Build.Toggle("SoundToggle", null);
+        toggle.gameObject.AddComponent<UISoundEffect>().Set("audioTag", UISoundEffect.AudioTag.Check);
+        var popup = Build.Obj("Popup", active: false);
+        popup.AddComponent<UISoundEffect>().Set("audioTag", UISoundEffect.AudioTag.Popup);
+        Host.RunFrames(1);
+        foreach (var name in new[] { "SoundButton", "SoundToggle" }) {
+            Do("click " + name);
+            Assert.True(audio.isPlaying, name);
+            Host.RunSeconds(0.25f);
+            Assert.False(audio.isPlaying, name);
+        }
+        toggle.interactable = false;
+        toggle.isOn = !toggle.isOn;
+        Assert.False(audio.isPlaying);
+        popup.SetActive(true);
+        Host.RunSeconds(0.4f);
+        Assert.True(audio.isPlaying);
+    }
+
+    // Job 16: the auto door (period 2) closes on even seconds and opens every fourth.
+    [Fact]
+    public void Auto_door_opens_and_closes_by_the_clock() {
+        var animator = Build.Obj("Door").AddComponent<Animator>();
+        animator.gameObject.AddComponent<AutoDoor>();
+        foreach (var (seconds, opened) in new[] { (3.9f, false), (4.1f, true), (6.1f, false), (8.1f, true) }) {
+            Host.RunSeconds(seconds - Time.time);
+            Assert.Equal(opened, animator.GetBool("opened"));
+        }
+    }
+
+    [Theory]
+    [InlineData(Team.Hunters, RoomState.RoundBegin, true)]
+    [InlineData(Team.Hunters, RoomState.RoundRun, false)]
+    [InlineData(Team.Props, RoomState.RoundRun, true)]
+    public void Block_door_holds_hunters_back_while_the_round_begins(Team team, RoomState state, bool blocked) {
+        JoinRoom(props: new Hashtable { { RoomProps.RoomState, state } });
+        PhotonNetwork.player.Set(PlayerProps.Team, team);
+        var block = Build.Obj("Block");
+        Build.Add<BlockDoor>("Door").Set("block", block);
+        Host.RunFrames(2);
+        Assert.Equal(blocked, block.activeSelf);
+    }
+
+    // Job 17.
+    [Fact]
+    public void Debug_services_sign_in_the_debug_player_and_make_up_rooms_offline() {
+        StartInLobby(debugServices: true);
+        var profile = Game.My.Service.Profile;
+        var debug = Game.My.DebugSettings.player;
+        Assert.Equal((debug.coins, debug.abilityCharge, debug.skin.name), (profile.Coins, profile.AbilityCharge, profile.Skin));
+        var logger = Find<DebugLogger>();
+        Debug.Log("to the debug logger");
+        Assert.EndsWith("to the debug logger\n", logger.logText.text);
+
+        PhotonNetwork.offlineMode = true;
+        var multiplayer = Build.Add<DebugMultiplayerService>("Offline");
+        Assert.True(multiplayer.InsideRoom);
+        Assert.Equal(50, multiplayer.PlayersInRoom.Length);
+        Assert.Equal(10, multiplayer.LobbyRooms.Length);
+    }
+
+    // Job 18.
+    [Fact]
+    public void Small_parts_rotate_on_drag_fire_on_enable_and_disable_and_show_a_screen() {
+        var rotator = Build.Add<DragRotator>("Model");
+        var start = rotator.transform.rotation;
+        rotator.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(2, 0) });
+        Host.RunSeconds(2);
+        Assert.Equal(-20f, Mathf.DeltaAngle(start.eulerAngles.y, rotator.transform.eulerAngles.y), 1);
+        rotator.OnEndDrag(null);
+        Host.RunSeconds(2);
+        Assert.Equal(0f, Mathf.DeltaAngle(start.eulerAngles.y, rotator.transform.eulerAngles.y), 1);
+
+        var calls = "";
+        var (enabled, disabled) = (new UnityEvent(), new UnityEvent());
+        enabled.AddListener(() => calls += "on ");
+        disabled.AddListener(() => calls += "off ");
+        var trigger = Build.Obj("Trigger", active: false);
+        trigger.AddComponent<EventTriggerOnEnable>().Set("onEnable", enabled);
+        trigger.AddComponent<EventTriggerOnDisable>().Set("onDisable", disabled);
+        trigger.SetActive(true);
+        trigger.SetActive(false);
+        Assert.Equal("on off ", calls);
+
+        var group = Build.Add<CanvasGroup>("Screen");
+        var screen = group.gameObject.AddComponent<GameScreen>();
+        Host.RunFrames(1);
+        screen.Hide();
+        Assert.Equal((0f, false), (group.alpha, group.interactable));
+        screen.Show();
+        Assert.Equal((1f, true), (group.alpha, group.interactable));
+    }
+}
