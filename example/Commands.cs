@@ -70,6 +70,7 @@ public static class Commands {
 
     static void Hold(Action<bool> set, float? seconds) {
         set(true);
+        if (seconds == 0) return; // held until a later line releases it
         if (seconds.HasValue) Host.RunSeconds(seconds.Value);
         else Host.RunFrames(1);
         set(false);

@@ -98,11 +98,11 @@ public static class LobbyScene {
         return window.gameObject;
     }
 
-    static void PlaysPage(Transform lobby) {
+    internal static PlaysLobbyPage PlaysPage(Transform lobby) {
         var page = Build.Add<PlaysLobbyPage>("Rooms", lobby);
         var template = Build.Text("Room", page.transform);
         template.gameObject.SetActive(false);
-        page.Set("playersTotal", Build.Text("PlayersTotal", page.transform)).Set("roomTemplate", template)
+        return page.Set("playersTotal", Build.Text("PlayersTotal", page.transform)).Set("roomTemplate", template)
             .Set("roomList", Build.Obj("List", page.transform).transform).Set("roomStringId", "lobby_room");
     }
 

@@ -31,6 +31,7 @@ public static class Program {
     public static void Register(bool debugServices) {
         Host.RegisterScene("Loader", () => LoaderScene.Create(debugServices));
         Host.RegisterScene("Lobby", LobbyScene.Create);
+        Host.RegisterScene("DebugScreens", DebugScreens.Create);
         Host.RegisterResource("Game", Host.BuildPrefab(() => LoaderScene.Services(debugServices)));
         RoomScene.Register();
     }

@@ -30,7 +30,7 @@ public static class RoomScene {
         var cameraRoot = Build.Obj("DefaultCameraRoot", spectator.transform, false).transform;
         spectator.Set("defaultCamera", Prefabs.Cam("DefaultCamera", cameraRoot, cameraRoot));
 
-        var ui = Build.Obj("UI", r).transform;
+        var ui = Build.Add<CanvasGroup>("UI", r).transform;
         Build.Add<HunterPlayerController>("HunterPlayerController", r).Set("hunterHud", PlayerHud<HunterHUD>(ui, hud => Meter(hud, "Ammo", "ammo")));
         Build.Add<PropPlayerController>("PropPlayerController", r).Set("propHud", PlayerHud<PropHUD>(ui, hud => {
             hud.Set("tauntIdle", Build.Text("TauntIdle", hud.transform, "Taunt soon").gameObject)
@@ -41,6 +41,7 @@ public static class RoomScene {
         title.Set("title", Build.Text("Title", title.transform)).Set("stringId", "room_title");
         client.Set("loadingCamera", loading).Set("hunterPrefab", Resources.Load<GameObject>("Hunter")).Set("propPrefab", Resources.Load<GameObject>("Prop"))
             .Set("ui", new RoomClient.UI {
+                gameScreen = ui.gameObject.AddComponent<GameScreen>(),
                 gameHud = GameHud(ui),
                 spectatorHud = SpectatorHud(ui, client, spectator),
                 thirdPersonHud = Build.Add<ThirdPersonHUD>("ThirdPersonHUD", ui).Set("playerBarPrefab", Prefabs.PlayerBar)
@@ -106,7 +107,7 @@ public static class RoomScene {
     }
 
     // The feed keeps the first two children of its list: the two item templates.
-    static GameFeed Feed(Transform ui) {
+    internal static GameFeed Feed(Transform ui) {
         var feed = Build.Add<GameFeed>("GameFeed", ui);
         var config = feed.gameObject.AddComponent<GameFeedConfig>().Set("hunterColor", Color.red).Set("propColor", Color.green)
             .Set("stringsIds", new GameFeedConfig.StringsIds { joinToGame = "feed_join_to_game", leftGame = "feed_left_game", died = "feed_died", respawned = "feed_respawned" })
@@ -123,7 +124,7 @@ public static class RoomScene {
         return feed.Set("feedTemplate", Item("Item")).Set("highlightFeedTemplate", Item("HighlightItem")).Set("feedList", list);
     }
 
-    static Scoreboard Board(Transform ui) {
+    internal static Scoreboard Board(Transform ui) {
         var board = Build.Add<Scoreboard>("Scoreboard", ui);
         var row = Build.Add<ScoreboardRow>("Row", board.transform, false);
         var t = row.transform;
@@ -133,7 +134,7 @@ public static class RoomScene {
             .Set("propsList", Build.Obj("Props", board.transform).transform);
     }
 
-    static MvpScreen Mvp(Transform ui, RoomClient client) {
+    internal static MvpScreen Mvp(Transform ui, RoomClient client) {
         var mvp = Build.Add<MvpScreen>("MvpScreen", ui, false);
         var t = mvp.transform;
         var banner = Build.Add<RateAppBanner>("RateAppBanner", t, false);

@@ -124,7 +124,7 @@ public class DebugMultiplayerService : MonoBehaviour, IMultiplayerService
 
             Hashtable properties = new Hashtable();
             properties["NB"] = players;
-            properties["LV"] = "none";
+            properties["LV"] = Game.My.RoomSettings.levels[0];
 
             RoomInfo room = new RoomInfo("room_"+players, properties);
             room.PlayerCount = UnityEngine.Random.Range(1, 11);

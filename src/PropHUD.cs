@@ -1,25 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class PropHUD : MonoBehaviour
+// The hunter's HUD (aim, health, charge, ability cooldown) with the taunt states.
+public class PropHUD : HunterHUD
 {
 	#region Inspector variables
 
-	[SerializeField] private RectTransform aim;
-
-	[Space]
-	[SerializeField] private Text healthText;
-	[SerializeField] private Image healthBar;
-
-	[Space]
-	[SerializeField] private GameObject charge;
-	[SerializeField] private Text chargeText;
-
-	[SerializeField] private GameObject abilityCooldown;
-	[SerializeField] private Text abilityCooldownText;
-	[SerializeField] private Image abilityCooldownBar;
-
-	[Space]
 	[SerializeField] private GameObject tauntIdle;
 	[SerializeField] private GameObject silenced;
 	[SerializeField] private Text silenceCountdownText;
@@ -29,52 +15,7 @@ public class PropHUD : MonoBehaviour
 	[SerializeField] private Image tauntCountdownBar;
 	#endregion
 
-	#region Public Properties
-
-	public RectTransform Aim { get { return aim; } }
-
-	#endregion
-
 	#region Public Methods
-
-	public void Show()
-	{
-		gameObject.SetActive(true);
-	}
-
-	public void Hide()
-	{
-		gameObject.SetActive(false);
-	}
-
-	public void DisplayHealth(int current, int max)
-	{
-		healthText.text = current.ToString();
-		healthBar.fillAmount = (float)current / (float)max;
-	}
-
-	public void DisplayCharge(int cout)
-	{
-		if (cout >= 100)
-		{
-			cout = 99;
-		}
-
-		chargeText.text = cout.ToString();
-	}
-
-	public void DisplayAbilityCooldown(float current, float max)
-	{
-		// As in HunterHUD: the charge counter while ready, the rounded-up cooldown otherwise.
-		charge.SetActive(current <= 0);
-		abilityCooldown.SetActive(current > 0);
-
-		if (current > 0)
-		{
-			abilityCooldownText.text = Mathf.Ceil(current).ToString();
-			abilityCooldownBar.fillAmount = current / max;
-		}
-	}
 
 	public void DisplayTauntIdle()
 	{

@@ -19,12 +19,6 @@ public class HunterTests : TestWorld {
         public int Count(string call) => Calls.FindAll(c => c == call).Count;
     }
 
-    static void Press(KeyCode key) {
-        Host.SetKey(key, true);
-        Host.RunFrames(1);
-        Host.SetKey(key, false);
-    }
-
     // Job 10, with the host's rifle (30 rounds, 10 damage a shot, 2 s magazine reload) facing a prop item.
     [Fact]
     public void Hunter_moves_shoots_reloads_throws_a_grenade_and_dies_from_shooting_prop_items() {
@@ -38,10 +32,7 @@ public class HunterTests : TestWorld {
         Host.SetAxis("Vertical", 0);
         Assert.True(Vector3.Distance(start, hunter.transform.position) > 1);
 
-        var item = Find<Level>().Props.First(p => p.gameObject.activeInHierarchy);
-        hunter.GetComponent<CharacterController>().enabled = false;
-        hunter.transform.position = item.transform.position + new Vector3(0, 0, -4);
-        (hunter.PlayerCamera.Rotation, hunter.PlayerCamera.Tilt) = (0, 10);
+        Face(hunter, hunter.PlayerCamera, ActiveItem(PropSize.Big));
         Host.SetMouseButton(0, true);
         Host.RunSeconds(0.5f);
         Host.SetMouseButton(0, false);

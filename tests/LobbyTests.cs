@@ -22,6 +22,19 @@ public class LobbyTests : TestWorld {
         Assert.Equal((ability - 1).ToString(), Text("Charges/Ability"));
     }
 
+    // The page refreshes every 2 s: only rooms of the settings' size on a known level are listed; all count in the total.
+    [Fact]
+    public void Rooms_page_lists_the_valid_lobby_rooms_and_the_players_total() {
+        var settings = new RoomSettings();
+        PhotonHost.AddLobbyRoom("a", 3, settings.maxPlayers, new ExitGames.Client.Photon.Hashtable { { "NB", 101 }, { RoomProps.Level, settings.levels[0] } });
+        PhotonHost.AddLobbyRoom("b", 4, settings.maxPlayers - 2, new ExitGames.Client.Photon.Hashtable { { "NB", 102 }, { RoomProps.Level, settings.levels[0] } });
+        StartInLobby();
+        Host.RunSeconds(2.1f);
+        Assert.Equal("7", Text("Rooms/PlayersTotal"));
+        var listed = Obj("Rooms/List").GetComponentsInChildren<Text>().Select(t => t.text);
+        Assert.Equal(new[] { Locale.GetString("lobby_room", "number", "101", "players", "3", "max", settings.maxPlayers.ToString()) }, listed);
+    }
+
     // Job 6.
     [Fact]
     public void Settings_load_and_save_the_local_prefs_and_switch_the_language_in_the_lobby() {
@@ -48,6 +61,16 @@ public class LobbyTests : TestWorld {
         Assert.Equal((int)SystemLanguage.Russian, PlayerPrefs.GetInt("SelectedLanguage"));
         Host.RunFrames(1);
         Assert.NotSame(lobby, Find<LobbyStarter>()); // the lobby was reloaded in the new language
+    }
+
+    [Fact]
+    public void Saved_auto_aim_and_auto_shoot_reach_the_playing_hunter() {
+        StartInRoom();
+        var control = Find<HunterControl>();
+        var prefs = LocalPrefs.Default;
+        (prefs.AutoAim, prefs.AutoShoot) = (!control.AutoAim, !control.AutoShoot);
+        prefs.Save();
+        Assert.Equal((prefs.AutoAim, prefs.AutoShoot), (control.AutoAim, control.AutoShoot));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using ExitGames.Client.Photon;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -72,6 +73,36 @@ public class PartsTests : TestWorld {
         Assert.Equal(10, multiplayer.LobbyRooms.Length);
     }
 
+    // The debug lobby page fills the rooms page with generated rooms instead of the server's.
+    [Fact]
+    public void Debug_lobby_page_lists_its_generated_rooms() {
+        StartInLobby(debugServices: true);
+        PhotonNetwork.offlineMode = true;
+        Find<PlaysLobbyPage>().gameObject.AddComponent<DebugPlaysLobbyPage>();
+        Host.RunSeconds(2.1f);
+        Assert.NotEmpty(Obj("Rooms/List").GetComponentsInChildren<UnityEngine.UI.Text>());
+    }
+
+    [Fact]
+    public void Debug_room_tools_feed_the_scoreboard_feed_and_mvp_screen() {
+        StartInRoom();
+        var board = Find<Scoreboard>().gameObject.AddComponent<DebugScoreboard>();
+        var feed = Find<GameFeed>().gameObject.AddComponent<DebugGameFeed>();
+        feed.player1 = "Zed";
+        Host.RunFrames(1);
+        int PropRows() => Obj("Scoreboard/Props").GetComponentsInChildren<ScoreboardRow>().Length;
+        var rows = PropRows();
+        board.OnAddPlayerToProps();
+        feed.OnPlayerDied();
+        Assert.Equal(rows + 1, PropRows());
+        Assert.Contains("Zed", Obj("GameFeed").GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
+        var mvp = Find<MvpScreen>(includeInactive: true);
+        mvp.gameObject.AddComponent<DebugMvp>().mvpNickname = "Zed";
+        mvp.gameObject.SetActive(true);
+        Assert.Equal("Zed", Text("MvpScreen/Nickname"));
+        Assert.Equal("60", Text("MvpScreen/Countdown"));
+    }
+
     // Job 18.
     [Fact]
     public void Small_parts_rotate_on_drag_fire_on_enable_and_disable_and_show_a_screen() {
@@ -102,5 +133,25 @@ public class PartsTests : TestWorld {
         Assert.Equal((0f, false), (group.alpha, group.interactable));
         screen.Show();
         Assert.Equal((1f, true), (group.alpha, group.interactable));
+    }
+
+    // The host's skin: both hands on their targets at weight 1, let go while reloading.
+    [Fact]
+    public void Hunter_hands_follow_their_targets_except_while_reloading() {
+        StartInRoom(s => s.beginRoundTime = 1);
+        WaitFor(RoomState.RoundRun);
+        var animator = Find<CharacterIK>().GetComponent<Animator>();
+        Host.RunFrames(1);
+        Assert.Equal(1f, animator.GetIKPositionWeight(AvatarIKGoal.LeftHand));
+        Assert.Equal(Obj("LeftHand").transform.position, animator.GetIKPosition(AvatarIKGoal.LeftHand));
+        Host.SetMouseButton(0, true);
+        Host.RunSeconds(0.3f);
+        Host.SetMouseButton(0, false);
+        Host.SetKey(KeyCode.R, true);
+        Host.RunFrames(2);
+        Host.SetKey(KeyCode.R, false);
+        Assert.Equal(0f, animator.GetIKPositionWeight(AvatarIKGoal.RightHand));
+        Host.RunSeconds(2.1f);
+        Assert.Equal(1f, animator.GetIKPositionWeight(AvatarIKGoal.RightHand));
     }
 }

@@ -43,6 +43,37 @@ public class PropTests : TestWorld {
         return prop;
     }
 
+    // Job 11, with the host's prop (speed boost x1.5 for 5 s) and a hunter of Bob's beside it.
+    [Fact]
+    public void Prop_disguises_taunts_polymorphs_hunters_with_a_speed_boost_and_earns_survival_points() {
+        StartInRoom(s => (s.beginRoundTime, s.preferedTeam) = (1, Team.Props));
+        WaitFor(RoomState.RoundRun);
+        var prop = Find<Prop>();
+        Assert.Equal(prop.Health.ToString(), Text("PropHUD/Health/Text"));
+        Assert.NotNull(Obj("PropHUD/Silenced"));
+        var other = prop.Size == PropSize.Big ? PropSize.Medium : PropSize.Big;
+        var item = ActiveItem(other);
+        Face(prop, prop.PlayerCamera, item);
+        Press(KeyCode.E);
+        Assert.Equal(item.size, prop.Size);
+
+        var bob = PhotonHost.AddRemotePlayer("Bob");
+        bob.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { PlayerProps.Team, Team.Hunters }, { PlayerProps.IsAlive, true } });
+        var hunter = PhotonHost.InstantiateAs(bob, "Hunter", prop.transform.position + new Vector3(2, 0, 0), Quaternion.identity,
+            new HunterData { nickname = "Bob", skin = "s_m_red", weapon = "w_rifle_2le_red" }.ToArray()).GetComponent<Hunter>();
+        var charge = Game.My.Service.Profile.AbilityCharge;
+        var movement = prop.GetComponent<PlayerMovement>();
+        Press(KeyCode.Q);
+        Host.RunFrames(1); // the hunter's polymorph comes via the server
+        Assert.Equal((true, 1.5f, charge - 1), (hunter.Polymorphed, movement.SpeedMultiplier, Game.My.Service.Profile.AbilityCharge));
+        Host.RunSeconds(5.1f);
+        Assert.Equal((false, 1f), (hunter.Polymorphed, movement.SpeedMultiplier));
+
+        Assert.True(RunUntil(() => prop.IsTaunting, 46), "no taunt after the silence");
+        Assert.NotNull(Obj("PropHUD/Taunted"));
+        Assert.True(RunUntil(() => PhotonNetwork.player.Get("SC", 0) >= 1, 25), "no survival point"); // one every 20 s survived
+    }
+
     [Fact]
     public void Damage_lowers_health_and_the_last_hit_kills_naming_each_hunters_damage() {
         JoinRoom();

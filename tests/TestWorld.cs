@@ -81,6 +81,25 @@ public abstract class TestWorld : IDisposable {
         return Find<RoomClient>();
     }
 
+    protected static void Press(KeyCode key) {
+        Host.SetKey(key, true);
+        Host.RunFrames(1);
+        Host.SetKey(key, false);
+    }
+
+    // Puts a player 2.5 m in front (-z) of a level item, its camera looking at the item's middle.
+    protected static void Face(Component player, GameCamera camera, PropItem item) {
+        player.GetComponent<CharacterController>().enabled = false;
+        player.transform.position = item.transform.position + new Vector3(0, 0, -2.5f);
+        (camera.Rotation, camera.Tilt) = (0, 0);
+        Host.RunFrames(1);
+        var (eye, target) = (camera.transform.position, item.GetComponent<Collider>().bounds.center);
+        camera.Tilt = Mathf.Atan2(eye.y - target.y, target.z - eye.z) * Mathf.Rad2Deg;
+        Host.RunFrames(2);
+    }
+
+    protected static PropItem ActiveItem(PropSize size) => Find<Level>().Props.First(p => p.gameObject.activeInHierarchy && p.size == size);
+
     protected static Team TeamOf(PhotonPlayer player) => player.Get(PlayerProps.Team, Team.Spectators);
 
     protected static RoomState State => PhotonNetwork.room.Get(RoomProps.RoomState, RoomState.Idle);
@@ -97,8 +116,8 @@ public abstract class TestWorld : IDisposable {
         return PhotonNetwork.room;
     }
 
-    protected static T Find<T>(string name = null) where T : Component =>
-        UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => name == null || c.name == name);
+    protected static T Find<T>(string name = null, bool includeInactive = false) where T : Component =>
+        UnityEngine.Object.FindObjectsOfType<T>(includeInactive).FirstOrDefault(c => name == null || c.name == name);
 
     // The active text at that object path (or path ending).
     protected static string Text(string path) => Obj(path)?.GetComponent<Text>()?.text;

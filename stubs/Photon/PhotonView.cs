@@ -42,7 +42,8 @@ public class PhotonView : MonoBehaviour
     {
         bool local = target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered
             && (target != PhotonTargets.MasterClient || PhotonNetwork.isMasterClient);
-        if (local) Receive(methodName, PhotonNetwork.player, parameters);
+        if (local && target >= PhotonTargets.AllViaServer) Host.Later(() => Receive(methodName, PhotonNetwork.player, parameters));
+        else if (local) Receive(methodName, PhotonNetwork.player, parameters);
     }
 
     public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
