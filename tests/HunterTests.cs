@@ -32,7 +32,7 @@ public class HunterTests : TestWorld {
         Host.SetAxis("Vertical", 0);
         Assert.True(Vector3.Distance(start, hunter.transform.position) > 1);
 
-        Face(hunter, hunter.PlayerCamera, ActiveItem(PropSize.Big));
+        Face(hunter, hunter.PlayerCamera, p => p.size != PropSize.Small);
         Host.SetMouseButton(0, true);
         Host.RunSeconds(0.5f);
         Host.SetMouseButton(0, false);
@@ -82,7 +82,7 @@ public class HunterTests : TestWorld {
     }
 
     [Fact]
-    public void Magazine_reload_starts_when_empty_cannot_be_interrupted_and_refills() {
+    public void Magazine_reload_starts_when_empty_or_asked_cannot_be_interrupted_and_refills() {
         var gun = NewGun<PerMagazineReloader>(out var owner);
         Fire(gun, 0.5f);
         Assert.Equal((3, 1, 0), (owner.Count("shoot"), owner.Count("reload"), gun.Ammo));
@@ -91,6 +91,12 @@ public class HunterTests : TestWorld {
         Assert.Equal(3, owner.Count("shoot"));
         Host.RunSeconds(0.6f);
         Assert.False(gun.IsReload);
+        Assert.Equal(gun.AmmoCapacity, gun.Ammo);
+        Fire(gun, Host.FrameTime);
+        gun.TryReload();
+        Fire(gun, 0.5f); // rounds left, but the reload goes on
+        Assert.Equal((4, gun.AmmoCapacity - 1), (owner.Count("shoot"), gun.Ammo));
+        Host.RunSeconds(0.6f);
         Assert.Equal(gun.AmmoCapacity, gun.Ammo);
     }
 

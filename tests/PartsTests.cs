@@ -73,34 +73,23 @@ public class PartsTests : TestWorld {
         Assert.Equal(10, multiplayer.LobbyRooms.Length);
     }
 
-    // The debug lobby page fills the rooms page with generated rooms instead of the server's.
+    // The host's debug screens (offline): the tools fill the rooms page, scoreboard, feed and MVP screen.
     [Fact]
-    public void Debug_lobby_page_lists_its_generated_rooms() {
-        StartInLobby(debugServices: true);
-        PhotonNetwork.offlineMode = true;
-        Find<PlaysLobbyPage>().gameObject.AddComponent<DebugPlaysLobbyPage>();
-        Host.RunSeconds(2.1f);
+    public void Debug_screens_fill_rooms_page_scoreboard_feed_and_mvp() {
+        Start("DebugScreens", debugServices: true);
+        Host.RunSeconds(1.1f);
         Assert.NotEmpty(Obj("Rooms/List").GetComponentsInChildren<UnityEngine.UI.Text>());
-    }
-
-    [Fact]
-    public void Debug_room_tools_feed_the_scoreboard_feed_and_mvp_screen() {
-        StartInRoom();
-        var board = Find<Scoreboard>().gameObject.AddComponent<DebugScoreboard>();
-        var feed = Find<GameFeed>().gameObject.AddComponent<DebugGameFeed>();
-        feed.player1 = "Zed";
-        Host.RunFrames(1);
+        Assert.Equal(("Alice", "59"), (Text("MvpScreen/Nickname"), Text("MvpScreen/Countdown")));
+        Do("click OnLike");
+        Assert.Equal("1", Text("MvpScreen/Likes"));
         int PropRows() => Obj("Scoreboard/Props").GetComponentsInChildren<ScoreboardRow>().Length;
         var rows = PropRows();
-        board.OnAddPlayerToProps();
-        feed.OnPlayerDied();
+        Do("click OnAddPlayerToProps");
         Assert.Equal(rows + 1, PropRows());
-        Assert.Contains("Zed", Obj("GameFeed").GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
-        var mvp = Find<MvpScreen>(includeInactive: true);
-        mvp.gameObject.AddComponent<DebugMvp>().mvpNickname = "Zed";
-        mvp.gameObject.SetActive(true);
-        Assert.Equal("Zed", Text("MvpScreen/Nickname"));
-        Assert.Equal("60", Text("MvpScreen/Countdown"));
+        Do("click OnPropKilledWithAssistant");
+        var feed = Obj("GameFeed").GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToArray();
+        Assert.Contains("Alice + Carol", feed);
+        Assert.Contains("Bob", feed);
     }
 
     // Job 18.

@@ -51,9 +51,7 @@ public class PropTests : TestWorld {
         var prop = Find<Prop>();
         Assert.Equal(prop.Health.ToString(), Text("PropHUD/Health/Text"));
         Assert.NotNull(Obj("PropHUD/Silenced"));
-        var other = prop.Size == PropSize.Big ? PropSize.Medium : PropSize.Big;
-        var item = ActiveItem(other);
-        Face(prop, prop.PlayerCamera, item);
+        var item = Face(prop, prop.PlayerCamera, p => p.size != prop.Size && p.size != PropSize.Small); // tall enough for the aim
         Press(KeyCode.E);
         Assert.Equal(item.size, prop.Size);
 

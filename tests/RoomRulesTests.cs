@@ -59,6 +59,9 @@ public class RoomRulesTests : TestWorld {
         Assert.True(SceneManager.GetSceneByName(level).isLoaded);
         Assert.False(SceneManager.GetSceneByName(Game.My.RoomSettings.levels[0]).isLoaded);
         Assert.Equal(3, PhotonNetwork.room.Get("RD", 0));
+        WaitFor(RoomState.MatchEnd);
+        WaitFor(RoomState.RoundBegin);
+        Assert.Equal(Game.My.RoomSettings.levels[0], PhotonNetwork.room.Get<string>(RoomProps.Level)); // back to the first
     }
 
     // After the round Bob joined (me hunter, Bob prop), teams swap: the dead side loses at once.

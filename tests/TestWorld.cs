@@ -73,12 +73,11 @@ public abstract class TestWorld : IDisposable {
 
     // The host's room in a debug build with the debug services, as the host runs it: connects, joins the test room,
     // loads the level, and the local player joins the game.
-    protected static RoomClient StartInRoom(Action<RoomSettings> settings = null) {
+    protected static void StartInRoom(Action<RoomSettings> settings = null) {
         Program.Register(true);
         settings?.Invoke(Game.My.RoomSettings);
         SceneManager.LoadScene("Room");
         Assert.True(RunUntil(() => Find<RoomClient>() != null && TeamOf(PhotonNetwork.player) != Team.Spectators), "not playing in the room");
-        return Find<RoomClient>();
     }
 
     protected static void Press(KeyCode key) {
@@ -87,18 +86,22 @@ public abstract class TestWorld : IDisposable {
         Host.SetKey(key, false);
     }
 
-    // Puts a player 2.5 m in front (-z) of a level item, its camera looking at the item's middle.
-    protected static void Face(Component player, GameCamera camera, PropItem item) {
+    // Puts a player 2.5 m from an active level item that fits, on a side with nothing between, its camera looking at
+    // the item's middle.
+    protected static PropItem Face(Component player, GameCamera camera, Func<PropItem, bool> fits) {
+        var active = Find<Level>().Props.Where(p => p.gameObject.activeInHierarchy).ToArray();
+        var (item, yaw) = active.Where(fits).SelectMany(p => new[] { 0, 90, 180, 270 }.Select(y => (p, y)))
+            .First(c => !active.Any(o => o != c.p && Vector3.Distance(o.transform.position, c.p.transform.position - Quaternion.Euler(0, c.y, 0) * Vector3.forward * 1.25f) < 2));
+        var toItem = Quaternion.Euler(0, yaw, 0) * Vector3.forward;
         player.GetComponent<CharacterController>().enabled = false;
-        player.transform.position = item.transform.position + new Vector3(0, 0, -2.5f);
-        (camera.Rotation, camera.Tilt) = (0, 0);
+        player.transform.position = item.transform.position - toItem * 2.5f;
+        (camera.Rotation, camera.Tilt) = (yaw, 0);
         Host.RunFrames(1);
         var (eye, target) = (camera.transform.position, item.GetComponent<Collider>().bounds.center);
-        camera.Tilt = Mathf.Atan2(eye.y - target.y, target.z - eye.z) * Mathf.Rad2Deg;
+        camera.Tilt = Mathf.Atan2(eye.y - target.y, Vector3.Dot(target - eye, toItem)) * Mathf.Rad2Deg;
         Host.RunFrames(2);
+        return item;
     }
-
-    protected static PropItem ActiveItem(PropSize size) => Find<Level>().Props.First(p => p.gameObject.activeInHierarchy && p.size == size);
 
     protected static Team TeamOf(PhotonPlayer player) => player.Get(PlayerProps.Team, Team.Spectators);
 
@@ -116,8 +119,8 @@ public abstract class TestWorld : IDisposable {
         return PhotonNetwork.room;
     }
 
-    protected static T Find<T>(string name = null, bool includeInactive = false) where T : Component =>
-        UnityEngine.Object.FindObjectsOfType<T>(includeInactive).FirstOrDefault(c => name == null || c.name == name);
+    protected static T Find<T>(string name = null) where T : Component =>
+        UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => name == null || c.name == name);
 
     // The active text at that object path (or path ending).
     protected static string Text(string path) => Obj(path)?.GetComponent<Text>()?.text;
@@ -135,6 +138,4 @@ public abstract class TestWorld : IDisposable {
         try { Commands.Run(line); } finally { Console.SetOut(was); }
         Assert.DoesNotContain("Skipped '", output.ToString());
     }
-
-    protected static string Screen => Commands.Screen();
 }

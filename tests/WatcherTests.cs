@@ -48,11 +48,11 @@ public class WatcherTests : TestWorld {
         Debug.LogError("second"); // within the minute
         Host.RunSeconds(61);
         Debug.LogError("JoinOrCreateRoom failed: Game full");
-        Debug.LogError("second");
-        Host.RunSeconds(61);
-        Debug.LogError("second"); // same as the last sent
         Debug.LogError("third");
-        Assert.Equal(new[] { "first", "second", "third" }, SentErrors());
+        Host.RunSeconds(61);
+        Debug.LogError("third"); // same as the last sent
+        Debug.LogError("fourth");
+        Assert.Equal(new[] { "first", "third", "fourth" }, SentErrors());
     }
 
     // Release build, in a room: no mouse for the AFK time (3 min) disconnects and goes back to the lobby with a popup.
