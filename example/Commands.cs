@@ -86,7 +86,7 @@ public static class Commands {
     static Action<bool> Key(string name) {
         if (name.StartsWith("Mouse") && int.TryParse(name.Substring(5), out var button)) return down => Host.SetMouseButton(button, down);
         if (Enum.TryParse<KeyCode>(name, out var key) && !char.IsDigit(name[0])) return down => Host.SetKey(key, down);
-        return down => Host.SetButton(name, down);
+        throw new FormatException("no key " + name);
     }
 
     // As a pointer click: Button, Toggle and the other click handlers of the object.

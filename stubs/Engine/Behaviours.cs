@@ -11,21 +11,19 @@ public class MonoBehaviour : Behaviour {
     public Coroutine StartCoroutine(IEnumerator routine) {
         if (routine == null) throw new NullReferenceException("routine is null");
         if (go.isAsset || !go.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!"); return null; }
-        var co = new Coroutine { owner = this, routine = routine };
+        var co = new Coroutine { owner = this };
         co.stack.Push(routine);
         Core.coroutines.Add(co);
         Core.Step(co);
         return co;
     }
     public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-    public void StopCoroutine(IEnumerator routine) { foreach (var c in Core.coroutines) if (c.owner == this && c.routine == routine) c.done = true; }
     public void StopAllCoroutines() { foreach (var c in Core.coroutines) if (ReferenceEquals(c.owner, this)) c.done = true; }
 }
 
 public class YieldInstruction { }
 public sealed class Coroutine : YieldInstruction {
     internal MonoBehaviour owner;
-    internal IEnumerator routine;
     internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
     internal object wait;
     internal double until;
@@ -36,8 +34,6 @@ public sealed class WaitForSeconds : YieldInstruction { internal readonly float 
 public sealed class WaitForSecondsRealtime : YieldInstruction { internal readonly float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
 public class AsyncOperation : YieldInstruction {
     public bool isDone { get; private set; }
-    public float progress => isDone ? 1f : 0f;
-    public bool allowSceneActivation { get; set; } = true;
     public event Action<AsyncOperation> completed;
     internal void Done() { isDone = true; completed?.Invoke(this); }
 }

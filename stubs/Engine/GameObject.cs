@@ -27,11 +27,8 @@ public sealed class GameObject : Object {
     }
 
     public Transform transform => tr;
-    public GameObject gameObject => this;
     public bool activeSelf => active;
     public bool activeInHierarchy => active && !dying && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
-    public Scene scene => new Scene(sceneData);
-    public bool CompareTag(string t) => tag == t;
 
     public void SetActive(bool value) {
         if (active == value) return;
@@ -42,8 +39,7 @@ public sealed class GameObject : Object {
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
     public Component AddComponent(Type type) {
         foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-            foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                if (t != null && GetComponent(t) == null) AddComponent(t);
+            if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
         if (typeof(RectTransform).IsAssignableFrom(type) && !(tr is RectTransform)) { tr.ReplaceWith((RectTransform)Core.Construct(this, type)); return tr; }
         if (typeof(Transform).IsAssignableFrom(type)) return tr;
         var c = Core.Construct(this, type);
@@ -55,11 +51,8 @@ public sealed class GameObject : Object {
     internal IEnumerable<Component> Live => comps.Where(c => !c.dying);
     public Component GetComponent(Type type) => Live.FirstOrDefault(type.IsInstanceOfType);
     public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-    public Component[] GetComponents(Type type) => Live.Where(type.IsInstanceOfType).ToArray();
     public T[] GetComponents<T>() => Live.OfType<T>().ToArray();
-    public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Live.OfType<T>()); }
     public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-    public Component GetComponentInChildren(Type type, bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.Live).FirstOrDefault(type.IsInstanceOfType);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.Live.OfType<T>()).ToArray();
     public T GetComponentInParent<T>(bool includeInactive = false) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
     public Component GetComponentInParent(Type type, bool includeInactive = false) {
@@ -83,11 +76,8 @@ public class Component : Object {
     public Transform transform => go?.tr;
     public override string name { get => go?.name; set { if (go != null) go.name = value; } }
     public string tag { get => go.tag; set => go.tag = value; }
-    public bool CompareTag(string t) => go.tag == t;
-    public Component GetComponent(Type type) => go.GetComponent(type);
     public T GetComponent<T>() => go.GetComponent<T>();
     public T[] GetComponents<T>() => go.GetComponents<T>();
-    public void GetComponents<T>(List<T> results) => go.GetComponents(results);
     public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
@@ -96,6 +86,5 @@ public class Component : Object {
 public class Behaviour : Component {
     internal bool enabledFlag = true;
     public bool enabled { get => enabledFlag; set { if (enabledFlag == value) return; enabledFlag = value; Core.Refresh(this); } }
-    public bool isActiveAndEnabled => live;
 }
 }

@@ -21,7 +21,6 @@ public static class Host {
 
     public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
     public static void SetAxis(string name, float value) => Input.axes[name] = value;
-    public static void SetButton(string name, bool down) => Input.buttons.Set(name, down);
     public static void SetKey(KeyCode key, bool down) => Input.keys.Set(key, down);
     public static void SetMouseButton(int button, bool down) => Input.mouse.Set(button, down);
 

@@ -1,6 +1,5 @@
 // Stand-in for the game engine's math types (Vector2/3, Quaternion, Mathf, Random, Color, Ray, Bounds, LayerMask): plain real math.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace UnityEngine {
@@ -8,22 +7,12 @@ public struct Vector2 {
     public float x, y;
     public Vector2(float x, float y) { this.x = x; this.y = y; }
     public static Vector2 zero => new Vector2(0, 0);
-    public static Vector2 one => new Vector2(1, 1);
-    public static Vector2 up => new Vector2(0, 1);
-    public static Vector2 right => new Vector2(1, 0);
     public float sqrMagnitude => x * x + y * y;
     public float magnitude => (float)Math.Sqrt(sqrMagnitude);
     public Vector2 normalized { get { var m = magnitude; return m > 1e-5f ? this / m : zero; } }
-    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-    public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-    public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
     public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-    public static Vector2 operator *(float d, Vector2 a) => a * d;
     public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
-    public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
     public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
     public override bool Equals(object o) => o is Vector2 v && x == v.x && y == v.y;
     public override int GetHashCode() => HashCode.Combine(x, y);
     public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
@@ -33,20 +22,15 @@ public struct Vector3 {
     public float x, y, z;
     public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
     public Vector3(float x, float y) : this(x, y, 0) { }
-    public float this[int i] { get => i == 0 ? x : i == 1 ? y : z; set { if (i == 0) x = value; else if (i == 1) y = value; else z = value; } }
     public static Vector3 zero => new Vector3(0, 0, 0);
     public static Vector3 one => new Vector3(1, 1, 1);
     public static Vector3 up => new Vector3(0, 1, 0);
-    public static Vector3 down => new Vector3(0, -1, 0);
     public static Vector3 right => new Vector3(1, 0, 0);
-    public static Vector3 left => new Vector3(-1, 0, 0);
     public static Vector3 forward => new Vector3(0, 0, 1);
-    public static Vector3 back => new Vector3(0, 0, -1);
     public float sqrMagnitude => x * x + y * y + z * z;
     public float magnitude => (float)Math.Sqrt(sqrMagnitude);
     public Vector3 normalized { get { var m = magnitude; return m > 1e-5f ? this / m : zero; } }
     public void Normalize() => this = normalized;
-    public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
@@ -93,10 +77,6 @@ public struct Quaternion {
         set => this = Euler(value);
     }
     static float Deg(double r) { var d = (float)(r * 180 / Math.PI) % 360f; if (d < 0) d += 360f; return d >= 359.9999f ? 0 : d; }
-    public static Quaternion AngleAxis(float angle, Vector3 axis) {
-        axis = axis.normalized; double h = angle * Mathf.Deg2Rad / 2; var s = (float)Math.Sin(h);
-        return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
-    }
     public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
     public static Quaternion LookRotation(Vector3 forward, Vector3 up) {
         var f = forward.normalized; if (f == Vector3.zero) return identity;
@@ -112,10 +92,8 @@ public struct Quaternion {
         return Normalize(q);
     }
     public static Quaternion Normalize(Quaternion q) { var m = (float)Math.Sqrt(Dot(q, q)); return m < 1e-12f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m); }
-    public Quaternion normalized => Normalize(this);
     public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
     public static Quaternion Inverse(Quaternion q) { var n = Dot(q, q); return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
-    public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
     public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t) {
         a = Normalize(a); b = Normalize(b); var d = Dot(a, b);
         if (d < 0) { d = -d; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
@@ -134,42 +112,28 @@ public struct Quaternion {
         var u = new Vector3(q.x, q.y, q.z); var t = 2 * Vector3.Cross(u, v);
         return v + q.w * t + Vector3.Cross(u, t);
     }
-    public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-    public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
     public override bool Equals(object o) => o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
     public override int GetHashCode() => HashCode.Combine(x, y, z, w);
     public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
 }
 
 public static class Mathf {
-    public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI, Infinity = float.PositiveInfinity, Epsilon = float.Epsilon;
-    public static float Abs(float v) => Math.Abs(v);
+    public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
     public static int Abs(int v) => Math.Abs(v);
-    public static float Sqrt(float v) => (float)Math.Sqrt(v);
-    public static float Sin(float v) => (float)Math.Sin(v);
-    public static float Cos(float v) => (float)Math.Cos(v);
-    public static float Tan(float v) => (float)Math.Tan(v);
     public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
     public static float Ceil(float v) => (float)Math.Ceiling(v);
     public static float Floor(float v) => (float)Math.Floor(v);
-    public static float Round(float v) => (float)Math.Round(v, MidpointRounding.ToEven);
     public static int CeilToInt(float v) => (int)Math.Ceiling(v);
-    public static int FloorToInt(float v) => (int)Math.Floor(v);
     public static int RoundToInt(float v) => (int)Math.Round(v, MidpointRounding.ToEven);
-    public static float Min(float a, float b) => a < b ? a : b;
-    public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;
     public static int Max(int a, int b) => a > b ? a : b;
-    public static float Max(params float[] v) { var m = v[0]; foreach (var f in v) m = Math.Max(m, f); return m; }
     public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
     public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
     public static float Clamp01(float v) => Clamp(v, 0, 1);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float InverseLerp(float a, float b, float v) => a == b ? 0 : Clamp01((v - a) / (b - a));
     public static float Repeat(float t, float len) => Clamp(t - Floor(t / len) * len, 0, len);
     public static float DeltaAngle(float a, float b) { var d = Repeat(b - a, 360); return d > 180 ? d - 360 : d; }
     public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
-    public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1.1e-44f);
 }
 
 public static class Random {
@@ -183,11 +147,8 @@ public struct Color {
     public float r, g, b, a;
     public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
     public static Color white => new Color(1, 1, 1);
-    public static Color black => new Color(0, 0, 0);
     public static Color red => new Color(1, 0, 0);
     public static Color green => new Color(0, 1, 0);
-    public static Color blue => new Color(0, 0, 1);
-    public static Color clear => new Color(0, 0, 0, 0);
     public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
     public static bool operator !=(Color x, Color y) => !(x == y);
     public override bool Equals(object o) => o is Color c && c == this;
@@ -200,33 +161,18 @@ public struct Ray {
     public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
     public Vector3 origin { get => o; set => o = value; }
     public Vector3 direction { get => d; set => d = value.normalized; }
-    public Vector3 GetPoint(float distance) => o + d * distance;
 }
 
 public struct Bounds {
     public Vector3 center, extents;
     public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
     public Vector3 size { get => extents * 2; set => extents = value * 0.5f; }
-    public Vector3 min => center - extents;
-    public Vector3 max => center + extents;
-    public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
 }
 
 public struct LayerMask {
-    static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
     int mask;
     public int value { get => mask; set => mask = value; }
     public static implicit operator int(LayerMask m) => m.mask;
     public static implicit operator LayerMask(int v) => new LayerMask { mask = v };
-    // an unknown layer name gets the next free user layer (8 and up), so that names work without a settings file
-    public static int NameToLayer(string name) {
-        if (string.IsNullOrEmpty(name)) return -1;
-        var i = names.IndexOf(name);
-        if (i >= 0) return i;
-        if (names.Count >= 32) return -1;
-        names.Add(name); return names.Count - 1;
-    }
-    public static string LayerToName(int layer) => layer >= 0 && layer < names.Count ? names[layer] : "";
-    public static int GetMask(params string[] layers) { int m = 0; foreach (var n in layers) { var l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 }
 }

@@ -19,14 +19,12 @@ public class Object {
     public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
 
     public static void Destroy(Object obj, float t = 0) { if (!Dead(obj)) Core.destroyQueue.Add((obj, Time.timeD + t)); }
-    public static void DestroyImmediate(Object obj) => Core.Kill(obj);
     public static void DontDestroyOnLoad(Object target) {
         var go = target as GameObject ?? (target as Component)?.gameObject;
         if (go != null && !go.isAsset) Core.SetScene(go.tr.root.gameObject, SceneManagement.SceneData.DontDestroy);
     }
 
     public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-    public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
     public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => FindObjectsOfType(typeof(T), includeInactive).Cast<T>().ToArray();
     public static Object[] FindObjectsOfType(Type type, bool includeInactive = false) {
         var gos = Core.objects.Where(g => !g.dying && (includeInactive || g.activeInHierarchy)).ToList();
@@ -38,7 +36,6 @@ public class Object {
     public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, false, null, null);
     public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => Clone(original, parent, instantiateInWorldSpace, null, null);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Clone(original, null, true, position, rotation);
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Clone(original, parent, true, position, rotation);
 
     static T Clone<T>(T original, Transform parent, bool worldSpace, Vector3? pos, Quaternion? rot) where T : Object {
         if (Dead(original)) throw new ArgumentException("The Object you want to instantiate is null.");

@@ -12,7 +12,6 @@ public static class Time {
     internal static double timeD, unscaledD;
     public static float time => (float)timeD;
     public static float unscaledTime => (float)unscaledD;
-    public static float realtimeSinceStartup => (float)unscaledD;
     public static float deltaTime { get; private set; }
     public static float unscaledDeltaTime { get; private set; }
     public static float timeScale { get; set; } = 1f;
@@ -34,33 +33,23 @@ public static class Input {
         internal void Clear() { set.Clear(); now.Clear(); before.Clear(); }
         internal bool Held(T k) => now.Contains(k);
         internal bool Down(T k) => now.Contains(k) && !before.Contains(k);
-        internal bool Up(T k) => !now.Contains(k) && before.Contains(k);
     }
     internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-    internal static readonly States<string> buttons = new States<string>();
     internal static readonly States<KeyCode> keys = new States<KeyCode>();
     internal static readonly States<int> mouse = new States<int>();
-    internal static void BeginFrame() { buttons.Begin(); keys.Begin(); mouse.Begin(); }
-    internal static void Reset() { axes.Clear(); buttons.Clear(); keys.Clear(); mouse.Clear(); }
+    internal static void BeginFrame() { keys.Begin(); mouse.Begin(); }
+    internal static void Reset() { axes.Clear(); keys.Clear(); mouse.Clear(); }
     public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
     public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-    public static bool GetButton(string buttonName) => buttons.Held(buttonName);
-    public static bool GetButtonDown(string buttonName) => buttons.Down(buttonName);
-    public static bool GetButtonUp(string buttonName) => buttons.Up(buttonName);
     public static bool GetKey(KeyCode key) => keys.Held(key);
     public static bool GetKeyDown(KeyCode key) => keys.Down(key);
-    public static bool GetKeyUp(KeyCode key) => keys.Up(key);
     public static bool GetMouseButton(int button) => mouse.Held(button);
     public static bool GetMouseButtonDown(int button) => mouse.Down(button);
-    public static bool GetMouseButtonUp(int button) => mouse.Up(button);
 }
 
 public enum KeyCode {
-    None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-    Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-    A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
-    UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-    RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+    Space = 32,
+    A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
     Mouse0 = 323, Mouse1, Mouse2
 }
 
@@ -70,13 +59,13 @@ public static class Screen {
     public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 }
 public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
-public enum CursorLockMode { None, Locked, Confined }
+public enum CursorLockMode { None, Locked }
 public static class Cursor {
     public static CursorLockMode lockState { get; set; }
 }
 
-public enum LogType { Error, Assert, Warning, Log, Exception }
-public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Russian = 30, Spanish = 34, Unknown = 42 }
+public enum LogType { Error, Warning, Log, Exception }
+public enum SystemLanguage { English = 10, Russian = 30 }
 
 public static class Application {
     public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -90,9 +79,7 @@ public static class Application {
     internal static void Reset() { logMessageReceived = null; }
     public static string version => "1.0";
     public static string identifier => "com.standin.game";
-    public static bool isMobilePlatform => false;
     public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
-    public static void Quit() => Debug.Log("Application.Quit");
 }
 
 public class Debug {
@@ -104,20 +91,12 @@ public class Debug {
     }
     static string F(string format, object[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
     public static void Log(object message) => Write(LogType.Log, message);
-    public static void Log(object message, Object context) => Write(LogType.Log, message);
     public static void LogFormat(string format, params object[] args) => Write(LogType.Log, F(format, args));
     public static void LogWarning(object message) => Write(LogType.Warning, message);
-    public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
-    public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, F(format, args));
     public static void LogError(object message) => Write(LogType.Error, message);
-    public static void LogError(object message, Object context) => Write(LogType.Error, message);
     public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, F(format, args));
     public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
-    public static void LogException(Exception exception, Object context) => LogException(exception);
     public static void DrawLine(Vector3 start, Vector3 end) { }
-    public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0, bool depthTest = true) { }
-    public static void DrawRay(Vector3 start, Vector3 dir) { }
-    public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0, bool depthTest = true) { }
 }
 
 public static class SystemInfo {
@@ -130,11 +109,6 @@ public static class SystemInfo {
 }
 
 namespace UnityEngine.Assertions {
-public class AssertionException : Exception { public AssertionException(string message, string userMessage) : base(userMessage == null ? message : message + " " + userMessage) { } }
-public static class Assert {
-    static void Fail(string m, string u) => throw new AssertionException(m, u);
-    public static void IsTrue(bool condition, string message = null) { if (!condition) Fail("Value was False", message); }
-    public static void IsNotNull(object value, string message = null) { if (value == null || value is Object o && !o) Fail("Value was Null", message); }
-    public static void AreEqual<T>(T expected, T actual, string message = null) { if (!EqualityComparer<T>.Default.Equals(expected, actual)) Fail("Values are not equal. Expected: " + expected + " == " + actual, message); }
-}
+// src imports this namespace without calling into it
+public static class Assert { }
 }

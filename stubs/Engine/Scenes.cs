@@ -20,8 +20,6 @@ public struct Scene {
     internal Scene(SceneData d) { this.d = d; }
     public string name => d?.name;
     public bool isLoaded => d != null && d.loaded;
-    public bool IsValid() => d != null;
-    public GameObject[] GetRootGameObjects() { var s = d; return Core.objects.Where(g => g.sceneData == s && g.tr.parentT is null && !g.dying).ToArray(); }
     public static bool operator ==(Scene a, Scene b) => a.d == b.d;
     public static bool operator !=(Scene a, Scene b) => a.d != b.d;
     public override bool Equals(object o) => o is Scene s && s.d == d;
@@ -45,9 +43,7 @@ public static class SceneManager {
         loaded.Add(active);
     }
 
-    public static Scene GetActiveScene() => new Scene(active);
     public static Scene GetSceneByName(string name) => new Scene(loaded.LastOrDefault(s => s.name == name));
-    public static bool SetActiveScene(Scene scene) { var d = loaded.FirstOrDefault(s => new Scene(s) == scene); if (d == null) return false; active = d; return true; }
 
     static bool Known(string name) {
         if (builders.ContainsKey(name)) return true;
@@ -107,6 +103,5 @@ public static class Resources {
     internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
     public static Object Load(string path) => assets.TryGetValue(path, out var o) ? o : null;
     public static T Load<T>(string path) where T : Object => Load(path) as T ?? (Load(path) as GameObject)?.GetComponent<T>();
-    public static Object Load(string path, Type type) { var o = Load(path); return type.IsInstanceOfType(o) ? o : (o as GameObject)?.GetComponent(type); }
 }
 }

@@ -33,7 +33,6 @@ public class Transform : Component, IEnumerable {
         return new Vector3(Div(q.x, localScale.x), Div(q.y, localScale.y), Div(q.z, localScale.z));
     }
     static float Div(float a, float b) => b == 0 ? 0 : a / b;
-    public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
     public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
     public void LookAt(Vector3 worldPosition, Vector3 worldUp) { var d = worldPosition - position; if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp); }
 
@@ -77,8 +76,5 @@ public class Transform : Component, IEnumerable {
     }
 }
 
-public class RectTransform : Transform {
-    public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-    public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-}
+public class RectTransform : Transform { }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 
 namespace UnityEngine {
-public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+public enum AvatarIKGoal { LeftHand, RightHand }
 
 public struct AnimatorStateInfo {
     public int shortNameHash { get; internal set; }
@@ -19,9 +19,9 @@ public class Animator : Behaviour {
     readonly Dictionary<int, float> floats = new Dictionary<int, float>();
     readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
     readonly Dictionary<int, (int hash, float start, float length)> playing = new Dictionary<int, (int, float, float)>();
-    readonly Vector3[] ikPos = new Vector3[4];
-    readonly Quaternion[] ikRot = new Quaternion[4];
-    readonly float[] ikPosWeight = new float[4], ikRotWeight = new float[4];
+    readonly Vector3[] ikPos = new Vector3[2];
+    readonly Quaternion[] ikRot = new Quaternion[2];
+    readonly float[] ikPosWeight = new float[2], ikRotWeight = new float[2];
     Vector3 lookAtPosition;
     float lookAtWeight, lookAtBodyWeight, lookAtHeadWeight, lookAtEyesWeight, lookAtClampWeight;
 
@@ -39,10 +39,7 @@ public class Animator : Behaviour {
     public void SetBool(int id, bool value) => bools[id] = value;
     public bool GetBool(string name) => GetBool(StringToHash(name));
     public bool GetBool(int id) => bools.TryGetValue(id, out var v) && v;
-    public void SetFloat(string name, float value) => floats[StringToHash(name)] = value;
     public void SetFloat(int id, float value) => floats[id] = value;
-    public float GetFloat(string name) => GetFloat(StringToHash(name));
-    public float GetFloat(int id) => floats.TryGetValue(id, out var v) ? v : 0;
 
     // Stand-in's own: the controller's layers are the ones asked for ("Base Layer" is 0; a new name is added as the next layer).
     public int GetLayerIndex(string layerName) {
@@ -86,9 +83,7 @@ public class Animator : Behaviour {
     public void SetIKPositionWeight(AvatarIKGoal goal, float value) => ikPosWeight[(int)goal] = Mathf.Clamp01(value);
     public float GetIKPositionWeight(AvatarIKGoal goal) => ikPosWeight[(int)goal];
     public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) => ikRot[(int)goal] = goalRotation;
-    public Quaternion GetIKRotation(AvatarIKGoal goal) => ikRot[(int)goal];
     public void SetIKRotationWeight(AvatarIKGoal goal, float value) => ikRotWeight[(int)goal] = Mathf.Clamp01(value);
-    public float GetIKRotationWeight(AvatarIKGoal goal) => ikRotWeight[(int)goal];
     public void SetLookAtPosition(Vector3 lookAtPosition) => this.lookAtPosition = lookAtPosition;
     public void SetLookAtWeight(float weight, float bodyWeight = 0, float headWeight = 1, float eyesWeight = 0, float clampWeight = 0.5f) {
         lookAtWeight = weight; lookAtBodyWeight = bodyWeight; lookAtHeadWeight = headWeight; lookAtEyesWeight = eyesWeight; lookAtClampWeight = clampWeight;

@@ -24,10 +24,8 @@ public class AudioListener : Behaviour {
 
 public class AudioSource : Behaviour {
     [field: SerializeField] public AudioClip clip { get; set; }
-    [field: SerializeField] public float volume { get; set; } = 1;
     [field: SerializeField] public float pitch { get; set; } = 1;
     [field: SerializeField] public bool loop { get; set; }
-    [field: SerializeField] public bool mute { get; set; }
     [field: SerializeField] public bool playOnAwake { get; set; } = true;
     float clipEnd = float.NegativeInfinity, shotsEnd = float.NegativeInfinity;
 
@@ -45,22 +43,12 @@ public class ParticleSystem : Component {
     [SerializeField] bool m_Loop = true;
     bool playing; float start, stoppedTime;
 
-    public struct MainModule {
-        readonly ParticleSystem ps;
-        internal MainModule(ParticleSystem ps) { this.ps = ps; }
-        public float duration { get => ps.m_Duration; set => ps.m_Duration = value; }
-        public bool loop { get => ps.m_Loop; set => ps.m_Loop = value; }
-    }
-    public MainModule main => new MainModule(this);
-
     public bool isPlaying => playing && gameObject.activeInHierarchy && (m_Loop || Time.time - start < m_Duration);
     public float time {
         get { if (!isPlaying) return playing ? m_Duration : stoppedTime; float t = Time.time - start; return m_Loop ? t % m_Duration : t; }
         set { if (isPlaying) start = Time.time - value; else stoppedTime = value; }
     }
     public void Play(bool withChildren = true) { foreach (var p in Systems(withChildren)) if (!p.isPlaying) { p.start = Time.time - p.stoppedTime; p.stoppedTime = 0; p.playing = true; } }
-    public void Stop(bool withChildren = true) { foreach (var p in Systems(withChildren)) { p.playing = false; p.stoppedTime = 0; } }
-    public void Clear(bool withChildren = true) { }
     ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
 }
 }

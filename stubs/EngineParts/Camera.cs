@@ -5,16 +5,12 @@ namespace UnityEngine {
 public class Camera : Behaviour {
     [field: SerializeField] public float fieldOfView { get; set; } = 60;
     [field: SerializeField] public float nearClipPlane { get; set; } = 0.3f;
-    [field: SerializeField] public float farClipPlane { get; set; } = 1000;
     public int pixelWidth => Screen.width;
     public int pixelHeight => Screen.height;
     public float aspect => pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1;
 
     public static Camera[] allCameras => Array.FindAll(FindObjectsOfType<Camera>(), c => c.enabled && c.gameObject.activeInHierarchy);
     public static int allCamerasCount => allCameras.Length;
-    public static Camera main {
-        get { var all = allCameras; return Array.Find(all, c => c.tag == "MainCamera") ?? (all.Length > 0 ? all[0] : null); }
-    }
 
     float TanHalf => (float)Math.Tan(fieldOfView * 0.5f * Math.PI / 180);
 

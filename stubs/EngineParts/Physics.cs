@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-[Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+[Flags] public enum CollisionFlags { None = 0, Above = 2, Below = 4 }
 
 public struct RaycastHit {
     public Vector3 point, normal;
@@ -17,7 +17,6 @@ public class Collision {
     public Collider collider { get; }
     public Vector3 relativeVelocity { get; }
     public GameObject gameObject => collider.gameObject;
-    public Transform transform => collider.transform;
 }
 
 // World-space shape: an axis-aligned box (Min..Max) or an upright capsule (segment Min..Max on one vertical line, radius R; a sphere has Min == Max).
@@ -134,7 +133,6 @@ public class CharacterController : Collider {
 }
 
 public class Rigidbody : Component {
-    [field: SerializeField] public float mass { get; set; } = 1;
     [field: SerializeField] public bool useGravity { get; set; } = true;
     [field: SerializeField] public bool isKinematic { get; set; }
     public Vector3 velocity { get; set; }
@@ -182,7 +180,7 @@ public class Rigidbody : Component {
 }
 
 public static class Physics {
-    public const int AllLayers = -1, DefaultRaycastLayers = ~(1 << 2), IgnoreRaycastLayer = 1 << 2;
+    public const int AllLayers = -1, DefaultRaycastLayers = ~(1 << 2);
     public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
     internal static Collider[] Live(int mask) =>

@@ -9,8 +9,6 @@ public class CanvasGroup : Behaviour {
     [SerializeField] float m_Alpha = 1;
     public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
     [field: SerializeField] public bool interactable { get; set; } = true;
-    [field: SerializeField] public bool blocksRaycasts { get; set; } = true;
-    [field: SerializeField] public bool ignoreParentGroups { get; set; }
 }
 }
 
@@ -92,32 +90,19 @@ public class ToggleGroup : UIBehaviour {
     }
     public bool AnyTogglesOn() => toggles.Exists(t => t.isOn);
     public IEnumerable<Toggle> ActiveToggles() => toggles.FindAll(t => t.isOn);
-    public Toggle GetFirstActiveToggle() => toggles.Find(t => t.isOn);
-    public void SetAllTogglesOff(bool sendCallback = true) {
-        bool keep = m_AllowSwitchOff; m_AllowSwitchOff = true;
-        foreach (var t in toggles.ToArray()) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
-        m_AllowSwitchOff = keep;
-    }
 }
 
 public class Slider : Selectable {
     [Serializable] public class SliderEvent : UnityEvent<float> { }
-    [SerializeField] float m_MinValue, m_MaxValue = 1, m_Value;
-    [SerializeField] bool m_WholeNumbers;
+    [SerializeField] float m_Value;
     [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
     public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-    public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
-    public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-    public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
-    public virtual float value { get => m_Value; set => Set(value, true); }
-    public float normalizedValue => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value);
-    public void SetValueWithoutNotify(float input) => Set(input, false);
-    void Set(float input, bool notify) {
-        float v = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-        if (m_WholeNumbers) v = (float)Math.Round(v);
+    public virtual float value { get => m_Value; set => Set(value); }
+    void Set(float input) {
+        float v = Mathf.Clamp01(input);
         if (v == m_Value) return;
         m_Value = v;
-        if (notify) m_OnValueChanged.Invoke(v);
+        m_OnValueChanged.Invoke(v);
     }
 }
 }

@@ -6,9 +6,9 @@ using ExitGames.Client.Photon;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
-public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
+public enum ConnectionState { Disconnected, Connecting, Connected }
+public enum DisconnectCause { ClientTimeout, MaxCcuReached }
 
-public enum DisconnectCause { ExceptionOnConnect, Exception, DisconnectByServer, DisconnectByServerTimeout, DisconnectByServerLogic, ClientTimeout, InternalReceiveException, InvalidAuthentication, MaxCcuReached }
 
 public class ServerSettings { public string AppID = "local-app"; }
 

@@ -7,7 +7,7 @@ using UnityEngine;
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonTargets { All, MasterClient, AllViaServer }
 
 public struct PhotonMessageInfo
 {
@@ -21,11 +21,9 @@ public class PhotonStream
 {
     private readonly List<object> data = new List<object>();
     private int read;
-    public PhotonStream(bool write, object[] incoming = null) { isWriting = write; if (incoming != null) data.AddRange(incoming); }
     public bool isWriting { get; }
     public void SendNext(object obj) => data.Add(obj);
     public object ReceiveNext() => data[read++];
-    public object[] ToArray() => data.ToArray();
 }
 
 public class PhotonView : MonoBehaviour
@@ -40,10 +38,9 @@ public class PhotonView : MonoBehaviour
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        bool local = target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered
-            && (target != PhotonTargets.MasterClient || PhotonNetwork.isMasterClient);
-        if (local && target >= PhotonTargets.AllViaServer) Host.Later(() => Receive(methodName, PhotonNetwork.player, parameters));
-        else if (local) Receive(methodName, PhotonNetwork.player, parameters);
+        if (target == PhotonTargets.MasterClient && !PhotonNetwork.isMasterClient) return;
+        if (target == PhotonTargets.AllViaServer) Host.Later(() => Receive(methodName, PhotonNetwork.player, parameters));
+        else Receive(methodName, PhotonNetwork.player, parameters);
     }
 
     public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)

@@ -33,12 +33,11 @@ public class Room : RoomInfo
     internal Room(string name, Hashtable properties, int maxPlayers) : base(name, properties) { MaxPlayers = maxPlayers; }
     public override int PlayerCount { get => players.Count; set { } }
     public void SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false) => CustomProperties.Merge(propertiesToSet);
-    internal PhotonPlayer Join(PhotonPlayer player)
+    internal void Join(PhotonPlayer player)
     {
         player.ID = ++lastActor;
         players.Add(player);
         if (master == null) master = player;
-        return player;
     }
 }
 

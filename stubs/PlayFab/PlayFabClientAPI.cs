@@ -59,8 +59,11 @@ namespace PlayFab
         internal static void Grant(User u, CatalogItem item)
         {
             foreach (var c in item.Bundle?.BundledVirtualCurrencies ?? new()) u.Currency[c.Key] = u.Currency.GetValueOrDefault(c.Key) + (int)c.Value;
-            if (item.CustomData == null) return;
-            var d = JObject.Parse(item.CustomData);
+            if (item.CustomData != null) AddCharges(u, JObject.Parse(item.CustomData));
+        }
+
+        internal static void AddCharges(User u, JToken d)
+        {
             foreach (var key in new[] { "respawnCharge", "abilityCharge" })
                 if (d[key] != null) u.ReadOnly[key] = (Int(u, key) + (int)d[key]).ToString();
         }
@@ -163,8 +166,7 @@ namespace PlayFab
                     u.ReadOnly[type + "Charge"] = (have - amount).ToString();
                     return PlayFabStandIn.Charges(u);
                 case "giveVideoAdReward":
-                    var reward = JObject.Parse(PlayFabStandIn.Title("videoAd"))["reward"];
-                    foreach (var key in new[] { "respawnCharge", "abilityCharge" }) u.ReadOnly[key] = (PlayFabStandIn.Int(u, key) + (int)reward[key]).ToString();
+                    PlayFabStandIn.AddCharges(u, JObject.Parse(PlayFabStandIn.Title("videoAd"))["reward"]);
                     return PlayFabStandIn.Charges(u);
                 case "setNickname":
                     var nick = ((string)p["nickname"])?.Trim();

@@ -5,8 +5,8 @@ using UnityEngine;
 
 namespace GameAnalyticsSDK
 {
-    public enum GAResourceFlowType { Undefined, Source, Sink }
-    public enum GAErrorSeverity { Undefined, Debug, Info, Warning, Error, Critical }
+    public enum GAResourceFlowType { Source }
+    public enum GAErrorSeverity { Info, Warning, Error }
 
     public static class GameAnalytics
     {

@@ -11,7 +11,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public static implicit operator ObscuredInt(int value) => new ObscuredInt(value);
         public static implicit operator int(ObscuredInt value) => value.Value;
-        public static ObscuredInt operator ++(ObscuredInt value) => value.Value + 1;
         public static ObscuredInt operator --(ObscuredInt value) => value.Value - 1;
         public bool Equals(ObscuredInt other) => Value == other.Value;
         public override bool Equals(object obj) => obj is ObscuredInt o && Equals(o);
