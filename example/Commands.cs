@@ -4,11 +4,12 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using ExitGames.Client.Photon;
+using PlayFab;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-// The typed lines of the host: wait, key, axis, click, slide, screen, join, leave, quit.
+// The typed lines of the host: wait, key, axis, click, slide, screen, join, leave, backend, drag, quit.
 public static class Commands {
     // Runs one line; false once the line is "quit".
     public static bool Run(string line) {
@@ -42,6 +43,10 @@ public static class Commands {
                 case "screen": Console.Write(Screen()); break;
                 case "join": Join(string.Join(" ", words)); break;
                 case "leave": Leave(string.Join(" ", words)); break;
+                case "backend":
+                    if (words.Count != 1 || words[0] != "down" && words[0] != "up") throw new FormatException("down or up");
+                    PlayFabStandIn.FailEveryCall = words[0] == "down";
+                    break;
                 case "quit": return false;
                 default: throw new FormatException("unknown command");
             }

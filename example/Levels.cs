@@ -55,9 +55,9 @@ public static class Levels {
         mvp.Set("skinItems", Prefabs.Skins).Set("weaponItems", Prefabs.Weapons).Set("poses", Prefabs.Poses)
             .Set("avatar", Build.Obj("Avatar", mvp.transform).transform);
 
-        // The hunters' gate stays shut while props hide; the other door opens and shuts by itself.
+        // The hunters' gate closes off the spawn strip while props hide; the other door opens and shuts by itself.
         var gate = Build.Add<BlockDoor>("HuntersGate", t);
-        gate.Set("block", Solid("Block", gate.transform, new Vector3(-half + 4, 1.5f, -half + 3), new Vector3(6, 3, 0.2f)));
+        gate.Set("block", Solid("Block", gate.transform, new Vector3(0, 1.5f, -half + 3), new Vector3(half * 2, 3, 0.2f)));
         var door = Build.Add<AutoDoor>("AutoDoor", t);
         door.gameObject.AddComponent<Animator>();
         Prefabs.Model(door.gameObject, new Vector3(1, 0.1f, 2.2f)).transform.position = new Vector3(half - 0.5f, 0, 0);

@@ -137,6 +137,7 @@ public class DebugMultiplayerService : MonoBehaviour, IMultiplayerService
 
     private void OnFailedToConnectToPhoton(DisconnectCause cause) { if (ConnectionFail != null) { ConnectionFail(cause); } }
     private void OnConnectionFail(DisconnectCause cause) { if (ConnectionFail != null) { ConnectionFail(cause); } }
+    private void OnLeftRoom() { if (LeftRoom != null) { LeftRoom(); } }
 
 
     private IEnumerator ThrowErrorAfter(float delay, DisconnectCause cause)

@@ -242,6 +242,7 @@ public class GameService : MonoBehaviour, IGameService, IStoreListener
 
         PlayFabClientAPI.GetCatalogItems(request, result =>
         {
+            coinsPacksByName.Clear();
             foreach (var item in result.Catalog)
             {
                 var customData = JsonWrapper.DeserializeObject(item.CustomData) as IDictionary<string, object>;
@@ -275,6 +276,7 @@ public class GameService : MonoBehaviour, IGameService, IStoreListener
 
         PlayFabClientAPI.GetCatalogItems(request, result =>
         {
+            chargesPacksByName.Clear();
             foreach (var item in result.Catalog)
             {
                 var customData = JsonWrapper.DeserializeObject(item.CustomData) as IDictionary<string, object>;

@@ -60,6 +60,25 @@ public class HunterTests : TestWorld {
         Assert.Null(Obj("HunterHUD"));
     }
 
+    // While props hide the gate's block stops a hunter walking out of the spawn strip; once the round runs he gets out,
+    // and the yard's wall stops him.
+    [Fact]
+    public void Gate_keeps_hunters_in_while_props_hide_and_walls_stop_them() {
+        StartInRoom();
+        var hunter = Find<Hunter>();
+        var gate = Obj("HuntersGate/Block").transform.position.z;
+        var wall = Obj("Level/Ground").GetComponent<BoxCollider>().size.x / 2;
+        Host.SetAxis("Vertical", 1);
+        Host.RunSeconds(3);
+        Assert.Equal(RoomState.RoundBegin, State);
+        Assert.True(hunter.transform.position.z < gate, "walked through the gate");
+        WaitFor(RoomState.RoundRun);
+        Host.RunSeconds(10);
+        Host.SetAxis("Vertical", 0);
+        Assert.True(hunter.transform.position.z > gate, "kept in after the round began");
+        Assert.True(hunter.transform.position.x < wall && hunter.transform.position.z < wall, "walked through the wall");
+    }
+
     static readonly Ray Forward = new Ray(Vector3.up, Vector3.forward);
 
     // Capacity 3, a shot every 0.1 s, reload (a magazine or a bullet) 1 s.

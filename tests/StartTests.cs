@@ -23,15 +23,22 @@ public class StartTests : TestWorld {
         Assert.Equal(100, service.Profile.Coins);
     }
 
+    // The back-end goes down part-way through the game data, at the charges catalog; once it is up, Restart loads it afresh.
     [Fact]
     public void Failed_sign_in_shows_the_popup_whose_button_restarts_the_loader() {
-        PlayFabStandIn.FailEveryCall = true;
+        Application.LogCallback down = null;
+        Application.logMessageReceived += down = (message, stack, type) => {
+            if (message != "Service: get charges catalog") return;
+            Application.logMessageReceived -= down;
+            Do("backend down");
+        };
         Start("Loader");
         AssertPopup("error_login_failed");
         Assert.False(InLobby());
-        PlayFabStandIn.FailEveryCall = false;
+        Do("backend up");
         Do("click Restart");
         Assert.True(RunUntil(InLobby));
+        Assert.Equal("100coins", Game.My.Service.GetCoinsPackAt(0).name);
     }
 
     // The back-end failing at each step of the start: that step answers false with its scope in the error log.

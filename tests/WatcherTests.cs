@@ -73,6 +73,17 @@ public class WatcherTests : TestWorld {
         AssertPopup("error_afk_player");
     }
 
+    // A room dropped while the game was paused (debug services): the player goes back to the lobby with the AFK popup.
+    [Fact]
+    public void Room_left_during_a_pause_sends_the_player_to_the_lobby() {
+        StartInRoom();
+        Host.RunFrames(1); // the spawned hunter starts
+        Host.Pause(true);
+        PhotonNetwork.Disconnect();
+        AssertPopup("error_afk_player");
+        Assert.True(RunUntil(() => Find<LobbyStarter>() != null), "no lobby");
+    }
+
     // Job 14.
     [Fact]
     public void Every_analytics_event_reaches_the_analytics_stand_in() {

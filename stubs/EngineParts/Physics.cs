@@ -108,7 +108,7 @@ public class MeshCollider : Collider {
     internal override Shape? GetShape() => sharedMesh == null ? null : WorldBox(sharedMesh.bounds.center, sharedMesh.bounds.size);
 }
 
-// An upright capsule; Move slides it freely and the ground at y = 0 stops it.
+// An upright capsule; Move slides it along the colliders it runs into (not those it was already inside) and the ground at y = 0 stops it.
 public class CharacterController : Collider {
     [field: SerializeField] public float height { get; set; } = 2;
     [field: SerializeField] public float radius { get; set; } = 0.5f;
@@ -122,7 +122,12 @@ public class CharacterController : Collider {
     }
     public CollisionFlags Move(Vector3 motion) {
         var start = transform.position;
-        transform.position = start + motion;
+        var own = new List<Collider>(GetComponentsInChildren<Collider>()); var world = Physics.Live(Physics.AllLayers);
+        var inside = new HashSet<Collider>(Array.FindAll(world, c => !own.Contains(c) && Rigidbody.Hits(own, c)));
+        // each horizontal axis on its own, backed off to just before a touch, so that it slides along a wall
+        foreach (var step in new[] { new Vector3(motion.x, 0, 0), new Vector3(0, 0, motion.z) })
+            Rigidbody.Advance(transform, step, own, world, inside);
+        transform.position += Vector3.up * motion.y;
         var sh = GetShape().Value; float bottom = sh.Min.y - sh.R;
         var flags = CollisionFlags.None;
         if (bottom < 1e-4f && motion.y <= 0) { transform.position += Vector3.up * -Math.Min(bottom, 0); flags = CollisionFlags.Below; }
@@ -152,9 +157,7 @@ public class Rigidbody : Component {
             var from = transform.position; transform.position = from + motion / n;
             foreach (var c in world) if (!own.Contains(c) && !inside.Contains(c) && Hits(own, c)) now.Add(c);
             if (now.Count == 0) continue;
-            float lo = 0, hi = 1; // back off to just before the touch
-            for (int k = 0; k < 12; k++) { float mid = (lo + hi) / 2; transform.position = from + motion / n * mid; if (Blocked(own, world, inside)) hi = mid; else lo = mid; }
-            transform.position = from + motion / n * lo; velocity = Vector3.zero; break;
+            transform.position = from; Advance(transform, motion / n, own, world, inside); velocity = Vector3.zero; break;
         }
         float bottom = transform.position.y;
         foreach (var c in own) if (c.Live && c.GetShape() is Shape s) bottom = Math.Min(bottom, s.Min.y - s.R);
@@ -168,11 +171,19 @@ public class Rigidbody : Component {
         }
         touching = now;
     }
+    // Moves by the step, backed off to just before a touch with a collider it was not already inside.
+    internal static void Advance(Transform t, Vector3 step, List<Collider> own, Collider[] world, HashSet<Collider> inside) {
+        var from = t.position; t.position = from + step;
+        if (!Blocked(own, world, inside)) return;
+        float lo = 0, hi = 1;
+        for (int k = 0; k < 12; k++) { float mid = (lo + hi) / 2; t.position = from + step * mid; if (Blocked(own, world, inside)) hi = mid; else lo = mid; }
+        t.position = from + step * lo;
+    }
     static bool Blocked(List<Collider> own, Collider[] world, HashSet<Collider> inside) {
         foreach (var c in world) if (!own.Contains(c) && !inside.Contains(c) && Hits(own, c)) return true;
         return false;
     }
-    static bool Hits(List<Collider> own, Collider other) {
+    internal static bool Hits(List<Collider> own, Collider other) {
         if (!(other.GetShape() is Shape o)) return false;
         foreach (var c in own) if (c.Live && c.GetShape() is Shape s && s.Overlaps(o)) return true;
         return false;
