@@ -40,6 +40,10 @@ public static class Commands {
                     Find(string.Join(" ", words), o => o.GetComponent<Slider>() != null).GetComponent<Slider>().value = slid;
                     Host.RunFrames(1);
                     break;
+                case "drag":
+                    var dx = Last(words) ?? throw new FormatException("no DX");
+                    Drag(Find(string.Join(" ", words), o => o.GetComponent<IDragHandler>() != null), dx);
+                    break;
                 case "screen": Console.Write(Screen()); break;
                 case "join": Join(string.Join(" ", words)); break;
                 case "leave": Leave(string.Join(" ", words)); break;
@@ -102,6 +106,14 @@ public static class Commands {
         foreach (var handler in target.GetComponents<IPointerClickHandler>()) handler.OnPointerClick(new PointerEventData(EventSystem.current));
     }
 
+    // As a pointer drag: DX pixels this frame, the end the next.
+    static void Drag(GameObject target, float dx) {
+        foreach (var handler in target.GetComponents<IDragHandler>()) handler.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(dx, 0) });
+        Host.RunFrames(1);
+        foreach (var handler in target.GetComponents<IEndDragHandler>()) handler.OnEndDrag(new PointerEventData(EventSystem.current));
+        Host.RunFrames(1);
+    }
+
     // A remote player dressed like the local one joins the room, then asks the master to join the game as the client does.
     static void Join(string name) {
         var props = new Hashtable();
@@ -125,13 +137,13 @@ public static class Commands {
         return found.gameObject;
     }
 
-    // Active objects, depth first from the roots.
+    // Active objects, depth first from the roots; a hidden canvas group (alpha 0) hides what is under it.
     static Transform[] Active() {
         return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(Tree).ToArray();
     }
 
     static IEnumerable<Transform> Tree(Transform t) {
-        if (!t.gameObject.activeInHierarchy) yield break;
+        if (!t.gameObject.activeInHierarchy || t.GetComponent<CanvasGroup>()?.alpha == 0) yield break;
         yield return t;
         for (int i = 0; i < t.childCount; i++)
             foreach (var child in Tree(t.GetChild(i))) yield return child;

@@ -33,6 +33,6 @@ public static class DebugScreens {
     }
 
     static void Buttons(Transform parent, params Action[] methods) {
-        foreach (var method in methods) RoomScene.Btn(method.Method.Name, parent, method);
+        foreach (var method in methods) Build.Button(method.Method.Name, parent, method);
     }
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // The levels named in RoomSettings.levels, loaded additively into the room: Level with its prop items, spawn points,
-// welcome camera and MVP room, the doors, and ground and walls for the rays to hit.
+// welcome camera and MVP room (its model turns on a drag), the doors, and ground and walls for the rays to hit.
 public static class Levels {
     public static void Register() {
         Host.RegisterScene("Level1", Level1);
@@ -53,7 +53,7 @@ public static class Levels {
         var mvp = Build.Add<MvpRoom>("MvpRoom", t, false);
         Build.Add<Camera>("MvpCamera", mvp.transform).transform.localPosition = new Vector3(0, 1.5f, 4);
         mvp.Set("skinItems", Prefabs.Skins).Set("weaponItems", Prefabs.Weapons).Set("poses", Prefabs.Poses)
-            .Set("avatar", Build.Obj("Avatar", mvp.transform).transform);
+            .Set("avatar", Build.Add<DragRotator>("Avatar", mvp.transform).transform);
 
         // The hunters' gate closes off the spawn strip while props hide; the other door opens and shuts by itself.
         var gate = Build.Add<BlockDoor>("HuntersGate", t);

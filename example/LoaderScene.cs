@@ -26,10 +26,10 @@ public static class LoaderScene {
         };
         // The debug player's items, named as the back-end names a new player's.
         var player = settings.DebugSettings.player;
-        player.avatar = Item<AvatarItem>("a_male");
-        player.skin = Item<SkinItem>("s_m_red");
-        player.pose = Item<PoseItem>("p_default");
-        player.weapon = Item<WeaponItem>("w_rifle_2le_red");
+        player.avatar = Prefabs.Item<AvatarItem>("a_male", avatar => { });
+        player.skin = Prefabs.Skins.GetByName("s_m_red");
+        player.pose = Prefabs.Poses[0];
+        player.weapon = Prefabs.Weapons.GetByName("w_rifle_2le_red");
         var game = settings.gameObject;
         if (debugServices) {
             game.AddComponent<DebugGameService>();
@@ -46,14 +46,11 @@ public static class LoaderScene {
         return game;
     }
 
-    static T Item<T>(string name) where T : GameItem {
-        return Host.BuildPrefab(() => Build.Add<T>(name).Set("name", name).gameObject).GetComponent<T>();
-    }
-
     static GameObject ErrorPopup() {
         var popup = Build.Add<ErrorPopup>("ErrorPopup");
         var t = popup.transform;
         popup.gameObject.AddComponent<UISoundEffect>().Set("audioTag", UISoundEffect.AudioTag.Popup);
+        Build.Button("Help", t, popup.OnHelp);
         popup.Set("messageText", Build.Text("Message", t)).Set("restartButton", Build.Button("Restart", t)).Set("backButton", Build.Button("Back", t))
             .Set("messagesIds", new ErrorPopup.MessagesIds {
                 loginFailed = "error_login_failed", failedConnect = "error_failed_connect", tooManyPlayers = "error_too_many_players",

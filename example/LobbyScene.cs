@@ -19,18 +19,18 @@ public static class LobbyScene {
         var settings = Settings(lobby);
         PlaysPage(lobby);
 
-        Btn("CoinsShop", lobby, () => coinsShop.gameObject.SetActive(true));
-        Btn("ChargesShop", lobby, () => chargesShop.SetActive(true));
-        Btn("Settings", lobby, () => settings.SetActive(true));
+        Build.Button("CoinsShop", lobby, () => coinsShop.gameObject.SetActive(true));
+        Build.Button("ChargesShop", lobby, () => chargesShop.SetActive(true));
+        Build.Button("Settings", lobby, () => settings.SetActive(true));
         // The room's debug start makes its own connection and test room; nothing joins a room from here.
-        Btn("Play", lobby, () => {
+        Build.Button("Play", lobby, () => {
             Game.My.Multiplayer.Disconnect();
             SceneManager.LoadScene("Room");
         });
     }
 
-    static CoinsShopWindow CoinsShop(Transform lobby) {
-        var window = Build.Add<CoinsShopWindow>("CoinsShopWindow", lobby, false);
+    internal static CoinsShopWindow CoinsShop(Transform lobby, GameScreen covered = null) {
+        var window = Window<CoinsShopWindow>("CoinsShopWindow", lobby, covered);
         var t = window.transform;
         var items = new CoinsPackItem[4];
         for (int i = 0; i < items.Length; i++) {
@@ -40,16 +40,16 @@ public static class LobbyScene {
             item.price = Build.Text("Price", item.transform);
             item.onBuyCoinsPack = new BuyCoinsPackEvent();
             item.onBuyCoinsPack.AddListener(window.OnBuyCoins);
-            Btn("Buy", item.transform, item.OnBuy);
+            Build.Button("Buy", item.transform, item.OnBuy);
         }
-        window.Set("purchasingScreen", Purchasing(t)).Set("bonusColor", Color.green).Set("headerStringId", "coins_pack_header")
+        window.Set("purchasingScreen", Build.Label("Purchasing", t, "Purchasing...")).Set("bonusColor", Color.green).Set("headerStringId", "coins_pack_header")
             .Set("coinsPacksItems", items);
         Close(t);
         return window;
     }
 
-    static GameObject ChargesShop(Transform lobby, CoinsShopWindow coinsShop) {
-        var window = Build.Add<ChargesShopWindow>("ChargesShopWindow", lobby, false);
+    internal static GameObject ChargesShop(Transform lobby, CoinsShopWindow coinsShop, GameScreen covered = null) {
+        var window = Window<ChargesShopWindow>("ChargesShopWindow", lobby, covered);
         var t = window.transform;
         var items = new ChargesPackItem[3];
         for (int i = 0; i < items.Length; i++) {
@@ -58,7 +58,7 @@ public static class LobbyScene {
             item.coins = Build.Text("Coins", item.transform);
             item.onBuyChargesPack = new BuyChargesPackEvent();
             item.onBuyChargesPack.AddListener(window.OnBuyCharges);
-            Btn("Buy", item.transform, item.OnBuy);
+            Build.Button("Buy", item.transform, item.OnBuy);
         }
         var lackFunds = new UnityEvent();
         lackFunds.AddListener(() => {
@@ -66,22 +66,22 @@ public static class LobbyScene {
             window.gameObject.SetActive(false);
             coinsShop.gameObject.SetActive(true);
         });
-        window.Set("purchasingScreen", Purchasing(t)).Set("chargesPacksItems", items).Set("onLackFunds", lackFunds)
+        window.Set("purchasingScreen", Build.Label("Purchasing", t, "Purchasing...")).Set("chargesPacksItems", items).Set("onLackFunds", lackFunds)
             .Set("freeRespawnText", Build.Text("FreeRespawn", t)).Set("freeAbilityText", Build.Text("FreeAbility", t))
             .Set("notAvailablePanel", Build.Text("NotAvailable", t, "Not available in a room").gameObject);
-        Btn("FreeCharges", t, window.OnGetFreeCharges);
+        Build.Button("FreeCharges", t, window.OnGetFreeCharges);
         Close(t);
         return window.gameObject;
     }
 
-    static GameObject Settings(Transform lobby) {
-        var window = Build.Add<SettingsWindow>("SettingsWindow", lobby, false);
+    internal static GameObject Settings(Transform lobby, GameScreen covered = null) {
+        var window = Window<SettingsWindow>("SettingsWindow", lobby, covered);
         var t = window.transform;
         var group = Build.Add<ToggleGroup>("Languages", t);
         var languages = new[] { SystemLanguage.English, SystemLanguage.Russian };
         var toggles = new Toggle[languages.Length];
         for (int i = 0; i < languages.Length; i++) {
-            toggles[i] = Build.Toggle(languages[i].ToString(), group.transform, false, group);
+            toggles[i] = Build.Toggle(languages[i].ToString(), group.transform, group);
             toggles[i].gameObject.AddComponent<LanguageButton>().language = languages[i];
             toggles[i].gameObject.AddComponent<UISoundEffect>().Set("audioTag", UISoundEffect.AudioTag.Check);
         }
@@ -93,7 +93,7 @@ public static class LobbyScene {
             .Set("floatingJoystickToggle", Build.Toggle("FloatingJoystick", t))
             .Set("autoAimToggle", Build.Toggle("AutoAim", t)).Set("autoShootToggle", Build.Toggle("AutoShoot", t))
             .Set("onLanguageSwitched", switched);
-        Btn("Community", t, window.OnOpenCommunity);
+        Build.Button("Community", t, window.OnOpenCommunity);
         Close(t);
         return window.gameObject;
     }
@@ -106,19 +106,21 @@ public static class LobbyScene {
             .Set("roomList", Build.Obj("List", page.transform).transform).Set("roomStringId", "lobby_room");
     }
 
-    static GameObject Purchasing(Transform window) {
-        var screen = Build.Text("Purchasing", window, "Purchasing...").gameObject;
-        screen.SetActive(false);
-        return screen;
-    }
-
-    static Button Btn(string name, Transform parent, System.Action onClick) {
-        var button = Build.Button(name, parent, onClick);
-        button.gameObject.AddComponent<UISoundEffect>();
-        return button;
+    // A closed window; one over a game screen hides it while open. The triggers come before the window's own component,
+    // so that a window reopened from another's OnDisable (the coins shop's way back) keeps the screen hidden.
+    static T Window<T>(string name, Transform parent, GameScreen covered) where T : Component {
+        var go = Build.Obj(name, parent, false);
+        if (covered != null) {
+            var (hide, show) = (new UnityEvent(), new UnityEvent());
+            hide.AddListener(covered.Hide);
+            show.AddListener(covered.Show);
+            go.AddComponent<EventTriggerOnEnable>().Set("onEnable", hide);
+            go.AddComponent<EventTriggerOnDisable>().Set("onDisable", show);
+        }
+        return go.AddComponent<T>();
     }
 
     static void Close(Transform window) {
-        Btn("Close", window, () => window.gameObject.SetActive(false));
+        Build.Button("Close", window, () => window.gameObject.SetActive(false));
     }
 }

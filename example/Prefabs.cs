@@ -57,7 +57,7 @@ public static class Prefabs {
         return t;
     }
 
-    static T Item<T>(string name, Action<T> fill) where T : GameItem {
+    public static T Item<T>(string name, Action<T> fill) where T : GameItem {
         return Host.BuildPrefab(() => {
             var item = Build.Add<T>(name);
             item.name = name;

@@ -29,10 +29,10 @@ public static class Program {
 
     // What the engine would load: every scene and prefab by name.
     public static void Register(bool debugServices) {
+        RoomScene.Register(); // the prefabs first: the Game object's debug player wears them
         Host.RegisterScene("Loader", () => LoaderScene.Create(debugServices));
         Host.RegisterScene("Lobby", LobbyScene.Create);
         Host.RegisterScene("DebugScreens", DebugScreens.Create);
         Host.RegisterResource("Game", Host.BuildPrefab(() => LoaderScene.Services(debugServices)));
-        RoomScene.Register();
     }
 }

@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // The "Room" scene: RoomStarter, RoomInactiveChecker and the room object it activates once the level is loaded
-// (RoomClient with every UI part, RoomMaster, PlayersSpawner, PropsSynchronizer, SpectatorMode, both controllers).
+// (RoomClient with every UI part, RoomMaster, PlayersSpawner, PropsSynchronizer, SpectatorMode, both controllers, the
+// charges shop and settings windows).
 public static class RoomScene {
     // Everything this part owns: the prefabs, the levels and the "Room" scene.
     public static void Register() {
@@ -31,6 +32,7 @@ public static class RoomScene {
         spectator.Set("defaultCamera", Prefabs.Cam("DefaultCamera", cameraRoot, cameraRoot));
 
         var ui = Build.Add<CanvasGroup>("UI", r).transform;
+        var gameScreen = ui.gameObject.AddComponent<GameScreen>();
         Build.Add<HunterPlayerController>("HunterPlayerController", r).Set("hunterHud", PlayerHud<HunterHUD>(ui, hud => Meter(hud, "Ammo", "ammo")));
         Build.Add<PropPlayerController>("PropPlayerController", r).Set("propHud", PlayerHud<PropHUD>(ui, hud => {
             hud.Set("tauntIdle", Build.Text("TauntIdle", hud.transform, "Taunt soon").gameObject)
@@ -41,7 +43,7 @@ public static class RoomScene {
         title.Set("title", Build.Text("Title", title.transform)).Set("stringId", "room_title");
         client.Set("loadingCamera", loading).Set("hunterPrefab", Resources.Load<GameObject>("Hunter")).Set("propPrefab", Resources.Load<GameObject>("Prop"))
             .Set("ui", new RoomClient.UI {
-                gameScreen = ui.gameObject.AddComponent<GameScreen>(),
+                gameScreen = gameScreen,
                 gameHud = GameHud(ui),
                 spectatorHud = SpectatorHud(ui, client, spectator),
                 thirdPersonHud = Build.Add<ThirdPersonHUD>("ThirdPersonHUD", ui).Set("playerBarPrefab", Prefabs.PlayerBar)
@@ -51,20 +53,14 @@ public static class RoomScene {
                 mvp = Mvp(ui, client),
                 roomTitle = title
             });
-        Btn("LeaveButton", ui, client.OnLeaveGame);
-    }
+        Build.Button("LeaveButton", ui, client.OnLeaveGame);
 
-    // A button that clicks with the UI sound.
-    public static Button Btn(string name, Transform parent, Action onClick) {
-        var button = Build.Button(name, parent, onClick);
-        button.gameObject.AddComponent<UISoundEffect>();
-        return button;
-    }
-
-    static GameObject Label(string name, Transform parent, string text, bool active = false) {
-        var label = Build.Text(name, parent, text).gameObject;
-        label.SetActive(active);
-        return label;
+        // The lobby's windows, over the game screen, which hides while one is open.
+        var windows = Build.Obj("Windows", r).transform;
+        var chargesShop = LobbyScene.ChargesShop(windows, LobbyScene.CoinsShop(windows, gameScreen), gameScreen);
+        var settings = LobbyScene.Settings(windows, gameScreen);
+        Build.Button("ChargesShop", ui, () => chargesShop.SetActive(true));
+        Build.Button("Settings", ui, () => settings.SetActive(true));
     }
 
     // An object with a count text and a fill bar, set on the fields "<field>Text" and "<field>Bar".
@@ -90,20 +86,20 @@ public static class RoomScene {
     static GameHUD GameHud(Transform ui) {
         var hud = Build.Add<GameHUD>("GameHUD", ui);
         var t = hud.transform;
-        var overtime = Label("Overtime", t, "");
+        var overtime = Build.Label("Overtime", t, "");
         overtime.AddComponent<OvertimeText>().Set("text", overtime.GetComponent<Text>()).Set("stringId", "overtime");
         return hud.Set("roundTime", Build.Text("RoundTime", t)).Set("overtime", overtime.GetComponent<OvertimeText>())
-            .Set("huntersWin", Label("HuntersWin", t, "Hunters win")).Set("propsWin", Label("PropsWin", t, "Props win"))
-            .Set("nobodyWin", Label("NobodyWin", t, "Nobody wins"));
+            .Set("huntersWin", Build.Label("HuntersWin", t, "Hunters win")).Set("propsWin", Build.Label("PropsWin", t, "Props win"))
+            .Set("nobodyWin", Build.Label("NobodyWin", t, "Nobody wins"));
     }
 
     static SpectatorHUD SpectatorHud(Transform ui, RoomClient client, SpectatorMode spectator) {
         var hud = Build.Add<SpectatorHUD>("SpectatorHUD", ui, false);
         var controls = Build.Obj("Controls", hud.transform).transform;
-        Btn("NextButton", controls, spectator.SpectateNextPlayer);
-        Btn("PreviousButton", controls, spectator.SpectatePrevPlayer);
-        return hud.Set("controls", controls.gameObject).Set("respawnButton", Btn("RespawnButton", controls, client.OnRespawn))
-            .Set("propCaught", Label("PropCaught", hud.transform, "You were caught"));
+        Build.Button("NextButton", controls, spectator.SpectateNextPlayer);
+        Build.Button("PreviousButton", controls, spectator.SpectatePrevPlayer);
+        return hud.Set("controls", controls.gameObject).Set("respawnButton", Build.Button("RespawnButton", controls, client.OnRespawn))
+            .Set("propCaught", Build.Label("PropCaught", hud.transform, "You were caught"));
     }
 
     // The feed keeps the first two children of its list: the two item templates.
@@ -128,8 +124,8 @@ public static class RoomScene {
         var board = Build.Add<Scoreboard>("Scoreboard", ui);
         var row = Build.Add<ScoreboardRow>("Row", board.transform, false);
         var t = row.transform;
-        row.Set("nickname", Build.Text("Nickname", t)).Set("score", Build.Text("Score", t)).Set("deadMark", Label("Dead", t, "dead"))
-            .Set("localMark", Label("You", t, "you"));
+        row.Set("nickname", Build.Text("Nickname", t)).Set("score", Build.Text("Score", t)).Set("deadMark", Build.Label("Dead", t, "dead"))
+            .Set("localMark", Build.Label("You", t, "you"));
         return board.Set("rowTemplate", row).Set("huntersList", Build.Obj("Hunters", board.transform).transform)
             .Set("propsList", Build.Obj("Props", board.transform).transform);
     }
@@ -139,10 +135,10 @@ public static class RoomScene {
         var t = mvp.transform;
         var banner = Build.Add<RateAppBanner>("RateAppBanner", t, false);
         banner.Set("message", Build.Text("Message", banner.transform)).Set("defaultStringId", "rate_app_default").Set("youAreBestStringId", "rate_app_best");
-        Btn("RateButton", banner.transform, () => { client.OnRateApp(); banner.Close(); });
-        Btn("CloseButton", banner.transform, banner.Close);
-        Btn("LikeButton", t, client.OnLikeMvp);
-        return mvp.Set("nickname", Build.Text("Nickname", t)).Set("youWon", Label("YouWon", t, "You are the best!")).Set("likes", Build.Text("Likes", t))
+        Build.Button("RateButton", banner.transform, () => { client.OnRateApp(); banner.Close(); });
+        Build.Button("CloseButton", banner.transform, banner.Close);
+        Build.Button("LikeButton", t, client.OnLikeMvp);
+        return mvp.Set("nickname", Build.Text("Nickname", t)).Set("youWon", Build.Label("YouWon", t, "You are the best!")).Set("likes", Build.Text("Likes", t))
             .Set("countdown", Build.Text("Countdown", t)).Set("rateAppBanner", banner);
     }
 }

@@ -63,24 +63,19 @@ public class LobbyTests : TestWorld {
         Assert.NotSame(lobby, Find<LobbyStarter>()); // the lobby was reloaded in the new language
     }
 
+    // In the room's settings the language is locked; a changed auto-aim and auto-shoot reach the playing hunter on close.
     [Fact]
-    public void Saved_auto_aim_and_auto_shoot_reach_the_playing_hunter() {
+    public void Room_settings_lock_the_language_and_reach_the_playing_hunter() {
         StartInRoom();
         var control = Find<HunterControl>();
-        var prefs = LocalPrefs.Default;
-        (prefs.AutoAim, prefs.AutoShoot) = (!control.AutoAim, !control.AutoShoot);
-        prefs.Save();
-        Assert.Equal((prefs.AutoAim, prefs.AutoShoot), (control.AutoAim, control.AutoShoot));
-    }
-
-    [Fact]
-    public void Language_is_locked_outside_the_lobby() {
-        StartInLobby();
-        Game.My.Stage = GameStage.Room;
+        var (aim, shoot) = (LocalPrefs.Default.AutoAim, LocalPrefs.Default.AutoShoot);
+        (control.AutoAim, control.AutoShoot) = (aim, shoot);
         Do("click Settings");
         Assert.False(Find<Toggle>("Russian").interactable);
-        Commands.Run("click Russian");
-        Assert.Equal(SystemLanguage.English, Locale.Language);
+        Do("click AutoAim");
+        Do("click AutoShoot");
+        Do("click SettingsWindow/Close");
+        Assert.Equal((!aim, !shoot), (control.AutoAim, control.AutoShoot));
     }
 
     [Fact]

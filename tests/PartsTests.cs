@@ -11,7 +11,7 @@ public class PartsTests : TestWorld {
     public void Ui_sounds_play_on_click_check_and_popup_but_not_for_a_locked_toggle() {
         StartInLobby(debugServices: true);
         var audio = UIAudio.Instance.GetComponent<AudioSource>();
-        Build.Button("SoundButton", null).gameObject.AddComponent<UISoundEffect>();
+        Build.Button("SoundButton", null);
         var toggle = Build.Toggle("SoundToggle", null);
         toggle.gameObject.AddComponent<UISoundEffect>().Set("audioTag", UISoundEffect.AudioTag.Check);
         var popup = Build.Obj("Popup", active: false);
@@ -92,36 +92,32 @@ public class PartsTests : TestWorld {
         Assert.Contains("Bob", feed);
     }
 
-    // Job 18.
+    // Job 18, in the host's room: a window hides the game screen while open (EventTriggerOnEnable and EventTriggerOnDisable
+    // calling GameScreen), also on the way through the coins shop when coins run short; the MVP model turns on a drag.
     [Fact]
-    public void Small_parts_rotate_on_drag_fire_on_enable_and_disable_and_show_a_screen() {
-        var rotator = Build.Add<DragRotator>("Model");
-        var start = rotator.transform.rotation;
-        rotator.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(2, 0) });
-        Host.RunSeconds(2);
-        Assert.Equal(-20f, Mathf.DeltaAngle(start.eulerAngles.y, rotator.transform.eulerAngles.y), 1);
-        rotator.OnEndDrag(null);
-        Host.RunSeconds(2);
-        Assert.Equal(0f, Mathf.DeltaAngle(start.eulerAngles.y, rotator.transform.eulerAngles.y), 1);
+    public void Small_parts_hide_the_game_screen_under_windows_and_turn_the_mvp_model_on_a_drag() {
+        StartInRoom(s => {
+            (s.beginRoundTime, s.roundTime, s.endRoundTime, s.roundsInMatch) = (1, 1, 1, 1);
+            Game.My.DebugSettings.player.coins = 0;
+        });
+        var screen = Find<GameScreen>().GetComponent<CanvasGroup>();
+        Do("click ChargesShop");
+        Assert.Equal((0f, false), (screen.alpha, screen.interactable));
+        Do("click Pack1/Buy");
+        Do("click CoinsShopWindow/Close");
+        Assert.NotNull(Obj("ChargesShopWindow")); // back where it came from, the screen still hidden
+        Assert.Equal(0f, screen.alpha);
+        Do("click ChargesShopWindow/Close");
+        Assert.Equal((1f, true), (screen.alpha, screen.interactable));
 
-        var calls = "";
-        var (enabled, disabled) = (new UnityEvent(), new UnityEvent());
-        enabled.AddListener(() => calls += "on ");
-        disabled.AddListener(() => calls += "off ");
-        var trigger = Build.Obj("Trigger", active: false);
-        trigger.AddComponent<EventTriggerOnEnable>().Set("onEnable", enabled);
-        trigger.AddComponent<EventTriggerOnDisable>().Set("onDisable", disabled);
-        trigger.SetActive(true);
-        trigger.SetActive(false);
-        Assert.Equal("on off ", calls);
-
-        var group = Build.Add<CanvasGroup>("Screen");
-        var screen = group.gameObject.AddComponent<GameScreen>();
+        WaitFor(RoomState.MatchEnd);
         Host.RunFrames(1);
-        screen.Hide();
-        Assert.Equal((0f, false), (group.alpha, group.interactable));
-        screen.Show();
-        Assert.Equal((1f, true), (group.alpha, group.interactable));
+        var model = Obj("MvpRoom/Avatar").transform;
+        var start = model.eulerAngles.y;
+        Do("drag Avatar 2");
+        Assert.True(Mathf.DeltaAngle(start, model.eulerAngles.y) < -1, "no turn");
+        Host.RunSeconds(2);
+        Assert.Equal(0f, Mathf.DeltaAngle(start, model.eulerAngles.y), 1);
     }
 
     // The host's skin: both hands on their targets at weight 1, let go while reloading.

@@ -107,9 +107,10 @@ public class ShopTests : TestWorld {
         Do("click FreeCharges");
         Assert.True(RunUntil(() => Profile.AbilityCharge == ability + 2 * reward.abilityCharge));
 
-        PhotonNetwork.JoinOrCreateRoom("R", new RoomOptions(), TypedLobby.Default);
-        Host.RunSeconds(16);
         Do("click ChargesShopWindow/Close");
+        Do("click Play");
+        Assert.True(RunUntil(() => Find<RoomClient>() != null && PhotonNetwork.inRoom), "not in the room");
+        Host.RunSeconds(16);
         Do("click ChargesShop");
         Assert.NotNull(Obj("ChargesShopWindow/NotAvailable"));
         Do("click FreeCharges");

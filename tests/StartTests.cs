@@ -35,6 +35,8 @@ public class StartTests : TestWorld {
         Start("Loader");
         AssertPopup("error_login_failed");
         Assert.False(InLobby());
+        Do("click Help");
+        Assert.Contains(Logs, m => m.Contains("OpenURL: https://example.com/community"));
         Do("backend up");
         Do("click Restart");
         Assert.True(RunUntil(InLobby));

@@ -15,9 +15,13 @@ using Xunit;
 
 // Every test starts from reset stand-ins and fails on an exception the engine only logged.
 public abstract class TestWorld : IDisposable {
+    // The prefs stand-in's file for this run, gone when the run ends.
     [ModuleInitializer]
-    internal static void Init() =>
-        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "tests-prefs-" + Environment.ProcessId + ".json"));
+    internal static void Init() {
+        var prefs = Path.Combine(Path.GetTempPath(), "tests-prefs-" + Environment.ProcessId + ".json");
+        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) => File.Delete(prefs);
+    }
 
     protected readonly List<string> Logs = new List<string>(), Errors = new List<string>(), Exceptions = new List<string>();
 

@@ -25,6 +25,7 @@ public static class Host {
     public static void SetMouseButton(int button, bool down) => Input.mouse.Set(button, down);
 
     public static void Later(Action action) => Core.later.Add(action);
+    public static void AddPersistentListener(Events.UnityEventBase e, Object target, string method) => e.AddPersistent(target, method);
 
     public static void Broadcast(string message, params object[] args) {
         foreach (var c in Core.objects.SelectMany(g => g.comps).ToArray())

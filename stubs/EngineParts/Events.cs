@@ -6,19 +6,28 @@ namespace UnityEngine.Events {
 public delegate void UnityAction();
 public delegate void UnityAction<T0>(T0 arg0);
 
-// Listeners added at run time; like the engine's, they are not copied by Instantiate.
+// Listeners added at run time; like the engine's, they are not copied by Instantiate. Persistent calls (an object's
+// method by name, as a scene or prefab file holds them: Host.AddPersistentListener) are, onto the clone's object, and run first.
 [Serializable] public abstract class UnityEventBase {
+    [Serializable] class PersistentCall { public Object target; public string method; }
     List<Delegate> calls;
+    List<PersistentCall> persistent;
     protected void Add(Delegate d) { if (d != null) (calls ??= new List<Delegate>()).Add(d); }
-    protected Delegate[] Calls => calls?.ToArray() ?? Array.Empty<Delegate>();
+    internal void AddPersistent(Object target, string method) => (persistent ??= new List<PersistentCall>()).Add(new PersistentCall { target = target, method = method });
+    protected Delegate[] Calls<T>() where T : Delegate {
+        var all = new List<Delegate>();
+        foreach (var p in persistent ?? new List<PersistentCall>()) all.Add(Delegate.CreateDelegate(typeof(T), p.target, p.method));
+        if (calls != null) all.AddRange(calls);
+        return all.ToArray();
+    }
 }
 [Serializable] public class UnityEvent : UnityEventBase {
     public void AddListener(UnityAction call) => Add(call);
-    public void Invoke() { foreach (UnityAction c in Calls) c(); }
+    public void Invoke() { foreach (UnityAction c in Calls<UnityAction>()) c(); }
 }
 [Serializable] public class UnityEvent<T0> : UnityEventBase {
     public void AddListener(UnityAction<T0> call) => Add(call);
-    public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in Calls) c(arg0); }
+    public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in Calls<UnityAction<T0>>()) c(arg0); }
 }
 }
 
