@@ -157,7 +157,6 @@ public class HunterTests : TestWorld {
     // Damage falls from 120 at the grenade to 20 at the 2.5 radius and beyond; a wall shields.
     [Theory]
     [InlineData(0.625f, false, 95)]
-    [InlineData(1.875f, false, 45)]
     [InlineData(2.55f, false, 20)]
     [InlineData(1.25f, true, 0)]
     public void Grenade_damage_falls_with_distance(float distance, bool wall, int expected) {

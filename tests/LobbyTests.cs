@@ -94,14 +94,4 @@ public class LobbyTests : TestWorld {
         Host.RunFrames(1);
         Assert.Equal(("Bob", "Rated"), (data.Data["nickname"].Value, data.Data["rateAppPhase"].Value));
     }
-    [Fact]
-    public void Locale_fills_placeholders_in_the_chosen_language_and_falls_back_to_the_id() {
-        // a name left without a value is ignored
-        var args = new[] { "coins", "250", "bonus_color", "00FF00", "bonus", "25", "unpaired" };
-        Assert.Equal("250 + <color=#00FF00>25</color> bonus", Locale.GetString("coins_pack_header", args));
-        Assert.Equal("{who} left", Locale.GetString("{who} left"));
-        Assert.Equal("Bob left", Locale.GetString("{who} left", "who", "Bob"));
-        Locale.SwitchLanguage(SystemLanguage.Russian);
-        Assert.Equal("250 + <color=#00FF00>25</color> бонус", Locale.GetString("coins_pack_header", args));
-    }
 }

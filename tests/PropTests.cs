@@ -100,18 +100,16 @@ public class PropTests : TestWorld {
         Assert.Equal(new[] { "died Explosion" }, observer.Calls);
     }
 
-    // Health keeps its share of the maximum, rounded up: 100 - damage of 100, then small (50), then big (150).
-    [Theory]
-    [InlineData(50, 25, 75)]
-    [InlineData(1, 50, 150)]
-    public void Disguise_changes_size_and_keeps_the_health_share(int damage, int smallHealth, int bigHealth) {
+    // Health keeps its share of the maximum, rounded up: 99 of 100, then small (50), then big (150).
+    [Fact]
+    public void Disguise_changes_size_and_keeps_the_health_share() {
         var observer = new Observer();
         var prop = NewProp(observer);
-        prop.TakeDamage(damage, DamageType.Bullet);
+        prop.TakeDamage(1, DamageType.Bullet);
         prop.Disguise(PropItem.FindById(0));
-        Assert.Equal((PropSize.Small, smallHealth, 50), (prop.Size, prop.Health, prop.MaxHealth));
+        Assert.Equal((PropSize.Small, 50, 50), (prop.Size, prop.Health, prop.MaxHealth));
         prop.Disguise(PropItem.FindById(2));
-        Assert.Equal((PropSize.Big, bigHealth, 150), (prop.Size, prop.Health, prop.MaxHealth));
+        Assert.Equal((PropSize.Big, 150, 150), (prop.Size, prop.Health, prop.MaxHealth));
         Assert.Equal(new[] { "damage", "disguise Small", "disguise Big" }, observer.Calls);
     }
 

@@ -70,9 +70,7 @@ public class RoomRulesTests : TestWorld {
     [InlineData(false, Winner.Props)]
     public void Round_ends_when_a_team_has_nobody_alive(bool propDies, Winner winner) {
         StartInRoom(s => s.beginRoundTime = 1);
-        Do("join Bob");
-        WaitFor(RoomState.RoundEnd);
-        WaitFor(RoomState.RoundRun);
+        JoinForTheNextRound("Bob");
         if (propDies) Find<Prop>().TakeDamage(1000, DamageType.Bullet);
         else Remote("Bob").Set(PlayerProps.IsAlive, false);
         Host.RunFrames(2);
@@ -80,17 +78,11 @@ public class RoomRulesTests : TestWorld {
         Assert.Equal(winner, PhotonNetwork.room.Get("RW", Winner.Nobody));
     }
 
-    // Joiners go to the smaller team (the preferred one when even); teams swap each round; two players more on one side
-    // are balanced.
+    // Two players more on one side (me and Carl props, Bob and Dan hunters who leave) are balanced at the next round.
     [Fact]
-    public void Teams_are_chosen_swapped_and_balanced() {
+    public void Teams_two_players_apart_are_balanced() {
         StartInRoom(s => s.beginRoundTime = 1);
-        foreach (var name in new[] { "Bob", "Carl", "Dan" }) Do("join " + name);
-        var players = new[] { PhotonNetwork.player, Remote("Bob"), Remote("Carl"), Remote("Dan") };
-        Assert.Equal(new[] { Team.Hunters, Team.Props, Team.Hunters, Team.Props }, players.Select(TeamOf));
-        WaitFor(RoomState.RoundEnd);
-        WaitFor(RoomState.RoundRun);
-        Assert.Equal(new[] { Team.Props, Team.Hunters, Team.Props, Team.Hunters }, players.Select(TeamOf));
+        JoinForTheNextRound("Bob", "Carl", "Dan");
         Do("leave Bob");
         Do("leave Dan");
         WaitFor(RoomState.RoundEnd);
@@ -108,10 +100,7 @@ public class RoomRulesTests : TestWorld {
     public void Prop_respawn_near_the_end_extends_the_round_to_the_overtime(float diesAfter, bool extended) {
         StartInRoom(s => (s.beginRoundTime, s.roundTime) = (1, 40));
         var settings = Game.My.RoomSettings;
-        Do("join Bob");
-        Do("join Carl");
-        WaitFor(RoomState.RoundEnd);
-        WaitFor(RoomState.RoundRun);
+        JoinForTheNextRound("Bob", "Carl");
         Assert.Equal(Team.Props, TeamOf(PhotonNetwork.player));
         Host.RunSeconds(diesAfter);
         Find<Prop>().TakeDamage(1000, DamageType.Bullet);

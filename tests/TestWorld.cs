@@ -113,6 +113,13 @@ public abstract class TestWorld : IDisposable {
 
     protected static void WaitFor(RoomState state, float seconds = 30f) => Assert.True(RunUntil(() => State == state, seconds), "no " + state);
 
+    // Remote players join the first round; it ends and the next one runs, with the teams swapped.
+    protected static void JoinForTheNextRound(params string[] names) {
+        foreach (var name in names) Do("join " + name);
+        WaitFor(RoomState.RoundEnd);
+        WaitFor(RoomState.RoundRun);
+    }
+
     protected static PhotonPlayer Remote(string name) => PhotonNetwork.playerList.First(p => p.NickName == name);
 
     protected static Room JoinRoom(int maxPlayers = 10, ExitGames.Client.Photon.Hashtable props = null) {

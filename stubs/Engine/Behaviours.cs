@@ -34,8 +34,7 @@ public sealed class WaitForSeconds : YieldInstruction { internal readonly float 
 public sealed class WaitForSecondsRealtime : YieldInstruction { internal readonly float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
 public class AsyncOperation : YieldInstruction {
     public bool isDone { get; private set; }
-    public event Action<AsyncOperation> completed;
-    internal void Done() { isDone = true; completed?.Invoke(this); }
+    internal void Done() => isDone = true;
 }
 
 // the stand-in's registries and frame loop

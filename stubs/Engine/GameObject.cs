@@ -15,7 +15,6 @@ public sealed class GameObject : Object {
     public string tag { get; set; } = "Untagged";
     public int layer { get; set; }
 
-    public GameObject() : this("New Game Object") { }
     public GameObject(string name, params Type[] components) {
         base.name = name;
         isAsset = Core.assetDepth > 0;

@@ -19,7 +19,6 @@ public static class Host {
     public static void RunFrames(int count) { for (int i = 0; i < count; i++) Core.Frame(); }
     public static void RunSeconds(float seconds) => RunFrames((int)Math.Ceiling(seconds / FrameTime - 1e-4));
 
-    public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
     public static void SetAxis(string name, float value) => Input.axes[name] = value;
     public static void SetKey(KeyCode key, bool down) => Input.keys.Set(key, down);
     public static void SetMouseButton(int button, bool down) => Input.mouse.Set(button, down);

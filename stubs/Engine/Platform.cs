@@ -48,14 +48,12 @@ public static class Input {
 }
 
 public enum KeyCode {
-    Space = 32,
-    A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-    Mouse0 = 323, Mouse1, Mouse2
+    Space = 32, E = 101, Q = 113, R = 114
 }
 
 public static class Screen {
-    public static int width { get; internal set; } = 1280;
-    public static int height { get; internal set; } = 720;
+    public static int width { get; } = 1280;
+    public static int height { get; } = 720;
     public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 }
 public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }

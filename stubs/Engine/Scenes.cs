@@ -32,13 +32,12 @@ public static class SceneManager {
     internal static SceneData active, building;
     static List<Action> queued = new List<Action>(), pending = new List<Action>();
     public static event Action<Scene, LoadSceneMode> sceneLoaded;
-    public static event Action<Scene> sceneUnloaded;
 
     static SceneManager() => Reset();
     internal static void Reset() {
         foreach (var g in Core.objects.Where(g => g.tr.parentT is null).ToList()) Core.Kill(g);
         builders.Clear(); loaded.Clear(); queued.Clear(); pending.Clear(); building = null;
-        sceneLoaded = null; sceneUnloaded = null;
+        sceneLoaded = null;
         active = new SceneData("Untitled") { loaded = true };
         loaded.Add(active);
     }
@@ -93,7 +92,6 @@ public static class SceneManager {
         foreach (var g in Core.objects.Where(g => g.sceneData == d && g.tr.parentT is null).ToList()) Core.Kill(g);
         loaded.Remove(d); d.loaded = false;
         if (active == d) active = loaded.FirstOrDefault();
-        sceneUnloaded?.Invoke(new Scene(d));
     }
 }
 }

@@ -8,8 +8,6 @@ public enum AvatarIKGoal { LeftHand, RightHand }
 
 public struct AnimatorStateInfo {
     public int shortNameHash { get; internal set; }
-    public float length { get; internal set; }
-    public float normalizedTime { get; internal set; }
 }
 
 public class Animator : Behaviour {
@@ -75,7 +73,7 @@ public class Animator : Behaviour {
     // The state played on the layer until its length runs out; then no state (hash 0).
     public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) {
         if (!playing.TryGetValue(layerIndex, out var p) || Time.time - p.start >= p.length) return default;
-        return new AnimatorStateInfo { shortNameHash = p.hash, length = p.length, normalizedTime = p.length > 0 ? (Time.time - p.start) / p.length : 1 };
+        return new AnimatorStateInfo { shortNameHash = p.hash };
     }
 
     public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => ikPos[(int)goal] = goalPosition;

@@ -5,17 +5,8 @@ namespace UnityEngine {
 public class AudioClip : Object {
     AudioClip() { }
     public float length { get; private set; }
-    public int samples { get; private set; }
-    public int channels { get; private set; }
-    public int frequency { get; private set; }
-    public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-        new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
     // Stand-in's own: a clip of the given length in seconds.
-    public static AudioClip Create(string name, float length) {
-        var c = Create(name, (int)Math.Round(length * 44100), 1, 44100, false);
-        c.length = length;
-        return c;
-    }
+    public static AudioClip Create(string name, float length) => new AudioClip { name = name, length = length };
 }
 
 public class AudioListener : Behaviour {

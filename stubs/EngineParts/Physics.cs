@@ -13,9 +13,8 @@ public struct RaycastHit {
 }
 
 public class Collision {
-    internal Collision(Collider c, Vector3 v) { collider = c; relativeVelocity = v; }
+    internal Collision(Collider c) { collider = c; }
     public Collider collider { get; }
-    public Vector3 relativeVelocity { get; }
     public GameObject gameObject => collider.gameObject;
 }
 
@@ -115,7 +114,6 @@ public class CharacterController : Collider {
     [field: SerializeField] public Vector3 center { get; set; }
     public bool isGrounded { get; private set; }
     public Vector3 velocity { get; private set; }
-    public CollisionFlags collisionFlags { get; private set; }
     internal override Shape? GetShape() {
         var s = transform.lossyScale; float r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.z));
         return Shape.Capsule(WorldPoint(center), r, Math.Max(0, height * Math.Abs(s.y) * 0.5f - r));
@@ -131,7 +129,7 @@ public class CharacterController : Collider {
         var sh = GetShape().Value; float bottom = sh.Min.y - sh.R;
         var flags = CollisionFlags.None;
         if (bottom < 1e-4f && motion.y <= 0) { transform.position += Vector3.up * -Math.Min(bottom, 0); flags = CollisionFlags.Below; }
-        isGrounded = flags != 0; collisionFlags = flags;
+        isGrounded = flags != 0;
         velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
         return flags;
     }
@@ -151,7 +149,7 @@ public class Rigidbody : Component {
         var own = new List<Collider>(GetComponentsInChildren<Collider>());
         var inside = new HashSet<Collider>(); var now = new HashSet<Collider>();
         foreach (var c in world) if (!own.Contains(c) && Hits(own, c)) inside.Add(c);
-        var motion = velocity * dt; var hitVel = velocity;
+        var motion = velocity * dt;
         int n = Math.Clamp((int)Math.Ceiling(motion.magnitude / 0.1f), 1, 50);
         for (int i = 0; i < n && motion != Vector3.zero; i++) {
             var from = transform.position; transform.position = from + motion / n;
@@ -166,8 +164,8 @@ public class Rigidbody : Component {
         var mine = own.Count > 0 ? own[0] : null;
         foreach (var c in now) {
             if (touching.Contains(c)) continue;
-            Host.SendMessageToObject(gameObject, "OnCollisionEnter", new Collision(c, hitVel));
-            if (mine != null) Host.SendMessageToObject(c.gameObject, "OnCollisionEnter", new Collision(mine, -hitVel));
+            Host.SendMessageToObject(gameObject, "OnCollisionEnter", new Collision(c));
+            if (mine != null) Host.SendMessageToObject(c.gameObject, "OnCollisionEnter", new Collision(mine));
         }
         touching = now;
     }

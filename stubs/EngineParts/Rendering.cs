@@ -20,8 +20,7 @@ public class Shader : Object {
 }
 
 public class Material : Object {
-    public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-    public Shader shader { get; set; }
+    public Material(Shader shader) { name = shader != null ? shader.name : ""; }
 }
 
 public class Sprite : Object {

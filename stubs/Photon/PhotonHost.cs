@@ -5,8 +5,6 @@ using UnityEngine;
 
 public static class PhotonHost
 {
-    public static DisconnectCause? FailConnect;
-
     public static PhotonPlayer AddRemotePlayer(string nickName, Hashtable props = null)
     {
         var room = PhotonNetwork.room ?? throw new InvalidOperationException("AddRemotePlayer: the local client is not in a room");
@@ -31,12 +29,6 @@ public static class PhotonHost
         });
     }
 
-    public static void SetMasterClient(PhotonPlayer player)
-    {
-        PhotonNetwork.room.master = player;
-        PhotonNetwork.Incoming(() => Host.Broadcast("OnMasterClientSwitched", player));
-    }
-
     public static void DeliverRpc(PhotonView view, string method, PhotonPlayer sender, params object[] args) => view.Receive(method, sender, args);
 
     public static GameObject InstantiateAs(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation, object[] data = null) =>
@@ -59,7 +51,6 @@ public static class PhotonHost
 
     public static void Reset()
     {
-        FailConnect = null;
         PhotonNetwork.Reset();
     }
 }

@@ -60,12 +60,6 @@ public static class PhotonNetwork
         Host.Later(() =>
         {
             if (e != epoch) return;
-            if (PhotonHost.FailConnect is DisconnectCause cause)
-            {
-                state = ConnectionState.Disconnected;
-                Host.Broadcast("OnFailedToConnectToPhoton", cause);
-                return;
-            }
             state = ConnectionState.Connected;
             var auth = AuthValues;
             string token = null, userName = null;
@@ -175,7 +169,7 @@ public static class PhotonNetwork
             view.instantiationData = data;
             netViews.Add(view);
         }
-        Host.SendMessageToObject(clone, "OnPhotonInstantiate", new PhotonMessageInfo(owner, time, clone.GetComponent<PhotonView>()));
+        Host.SendMessageToObject(clone, "OnPhotonInstantiate", new PhotonMessageInfo(owner));
         return clone;
     }
 

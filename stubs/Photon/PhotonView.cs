@@ -1,4 +1,5 @@
 // Stand-in for the multiplayer service's networked object parts (PhotonView, PunRPC, PhotonMessageInfo, PhotonStream, PhotonTargets): RPCs run in process on the view's behaviours.
+// The serialize stream (OnPhotonSerializeView) is never driven: with one local client there is no other copy to keep in step.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -12,9 +13,7 @@ public enum PhotonTargets { All, MasterClient, AllViaServer }
 public struct PhotonMessageInfo
 {
     public readonly PhotonPlayer sender;
-    public readonly double timestamp;
-    public readonly PhotonView photonView;
-    public PhotonMessageInfo(PhotonPlayer sender, double timestamp, PhotonView view) { this.sender = sender; this.timestamp = timestamp; photonView = view; }
+    public PhotonMessageInfo(PhotonPlayer sender) { this.sender = sender; }
 }
 
 public class PhotonStream
@@ -53,7 +52,7 @@ public class PhotonView : MonoBehaviour
 
     private void Execute(string method, PhotonPlayer sender, object[] args)
     {
-        var info = new PhotonMessageInfo(sender, PhotonNetwork.time, this);
+        var info = new PhotonMessageInfo(sender);
         int found = 0;
         foreach (var behaviour in GetComponents<MonoBehaviour>())
             foreach (var m in Methods(behaviour, method))
