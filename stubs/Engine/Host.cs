@@ -30,8 +30,7 @@ public static class Host {
         foreach (var c in Core.objects.SelectMany(g => g.comps).ToArray())
             if (c is MonoBehaviour && c.live) Core.Send(c, message, args);
     }
-    // for the other stand-ins: a message to one component (whatever its state) or to every component of an object
-    internal static bool SendMessageTo(Component c, string message, params object[] args) => !c.dying && Core.Send(c, message, args);
+    // for the other stand-ins: a message to every component of an object
     internal static void SendMessageToObject(GameObject go, string message, params object[] args) {
         foreach (var c in go.comps.ToArray()) if (!c.dying) Core.Send(c, message, args);
     }
