@@ -172,7 +172,7 @@ public static class Prefabs {
         mesh.layer = Layers.PropPlayer;
         mesh.AddComponent<MeshCollider>().sharedMesh = mesh.GetComponent<MeshFilter>().sharedMesh;
         go.AddComponent<PropVisuals>().Set("propCamera", camera).Set("cameraPivot", pivot).Set("propContainer", container).Set("propMesh", mesh)
-            .Set("deadEffect", Effect("PropDead")).Set("polymorphEffect", Effect("Polymorph")).Set("speedBoostEffect", Build.Add<ParticleSystem>("SpeedBoost", t));
+            .Set("deadEffect", Effect("PropDead")).Set("polymorphEffect", Effect("Polymorph")).Set("speedBoostEffect", Build.Add<ParticleSystem>("SpeedBoost", t).Set("m_Loop", false));
         var taunts = ScriptableObject.CreateInstance<Taunts>();
         taunts.clips = new[] { AudioClip.Create("taunt_laugh", 2f), AudioClip.Create("taunt_whistle", 3f) };
         var healths = Array.ConvertAll(new[] { PropSize.Small, PropSize.Medium, PropSize.Big }, s => new Prop.PropHealth { size = s, health = 50 + 50 * (int)s });

@@ -9,7 +9,7 @@ public class DebugPlaysLobbyPage : MonoBehaviour
     public void Awake()
     {
         Debug.LogError("Activated " + GetType() + "!");
-        multiplayer = new DebugMultiplayerService();
+        multiplayer = gameObject.AddComponent<DebugMultiplayerService>();
         multiplayer.CreateRooms(10);
         var lobbyPage = GetComponent<PlaysLobbyPage>();
         lobbyPage.Multiplayer = multiplayer;

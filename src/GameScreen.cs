@@ -18,11 +18,13 @@ public class GameScreen : MonoBehaviour
 	{
 		canvasGroup.alpha = 1f;
 		canvasGroup.interactable = true;
+		canvasGroup.blocksRaycasts = true;
 	}
 
 	public void Hide ()
 	{
 		canvasGroup.alpha = 0f;
 		canvasGroup.interactable = false;
+		canvasGroup.blocksRaycasts = false;
 	}
 }

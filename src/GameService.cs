@@ -90,6 +90,7 @@ public class GameService : MonoBehaviour, IGameService, IStoreListener
         PlayFabClientAPI.LoginWithAndroidDeviceID(request, result =>
         {
             playfabId = result.PlayFabId;
+            newlyCreated = result.NewlyCreated;
             analyticsService.SetUserId(playfabId);
             GetPhotonAuthenticationToken(callback);
         }, error =>

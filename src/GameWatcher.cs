@@ -14,7 +14,7 @@ public class GameWatcher : SceneSingleton<GameWatcher>
 
     private GameObject activePopup;
     private bool shouldCheckPlayerAfk;
-    private float latestSentErrorTime;
+    private float latestSentErrorTime = -ErrorSendDelay;
     private string latestHandledErrorMessage;
     private string[] ExceptErrors = new string[] {
         "Game full"

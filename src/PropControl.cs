@@ -64,6 +64,10 @@ public class PropControl : MonoBehaviour {
 		UpdateAim();
 		HandleInput();
 
+		if (aim == null) {
+			return;
+		}
+
 		var ray = GetAimRay();
 		Debug.DrawLine(ray.origin, ray.origin + ray.direction * 2);
 	}

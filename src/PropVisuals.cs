@@ -74,7 +74,8 @@ public class PropVisuals : MonoBehaviour {
 	}
 
 	public void OnSpeedBoost(float duration) {
-		speedBoostEffect.time = duration;
+		var main = speedBoostEffect.main;
+		main.duration = duration;
 		speedBoostEffect.Play();
 	}
 

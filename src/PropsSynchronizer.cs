@@ -10,7 +10,7 @@ public class PropsSynchronizer : SceneObject<PropsSynchronizer> {
     private PhotonView photonView;
     private PropItem[] props;
     private Dictionary<int, PropItem> propsById;
-    private List<PropItem> activeProps;
+    private List<PropItem> activeProps = new List<PropItem>();
     private List<PropItem> inactiveProps;
     private int sessionId;
 

@@ -77,6 +77,11 @@ public class ThirdPersonHUD : MonoBehaviour
 
 	void OnDisable()
 	{
+		foreach (var playerBar in playersBars.Values)
+		{
+			ObjectPool.Release(playerBar.gameObject);
+		}
+
 		playersBars.Clear();
 
 		PlayersInGame.PlayerAdded -= PlayersInGame_PlayerAdded;

@@ -102,13 +102,13 @@ public class PartsTests : TestWorld {
         });
         var screen = Find<GameScreen>().GetComponent<CanvasGroup>();
         Do("click ChargesShop");
-        Assert.Equal((0f, false), (screen.alpha, screen.interactable));
+        Assert.Equal((0f, false, false), (screen.alpha, screen.interactable, screen.blocksRaycasts));
         Do("click Pack1/Buy");
         Do("click CoinsShopWindow/Close");
         Assert.NotNull(Obj("ChargesShopWindow")); // back where it came from, the screen still hidden
         Assert.Equal(0f, screen.alpha);
         Do("click ChargesShopWindow/Close");
-        Assert.Equal((1f, true), (screen.alpha, screen.interactable));
+        Assert.Equal((1f, true, true), (screen.alpha, screen.interactable, screen.blocksRaycasts));
 
         WaitFor(RoomState.MatchEnd);
         Host.RunFrames(1);

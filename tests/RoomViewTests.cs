@@ -45,6 +45,10 @@ public class RoomViewTests : TestWorld {
         var bars = Obj("ThirdPersonHUD").GetComponentsInChildren<Player3rdBar>(true).Select(b => b.GetComponentInChildren<Text>(true).text);
         Assert.Contains("Carl", bars);
         Assert.Contains("Eve", bars);
+        var hud = Find<ThirdPersonHUD>();
+        hud.Hide();
+        hud.Show();
+        Assert.Equal(bars.Count(), hud.GetComponentsInChildren<Player3rdBar>(true).Length); // back to the pool, not beside new ones
         mine.TakeDamage(1000, DamageType.Bullet);
         Assert.NotNull(Obj("SpectatorHUD/PropCaught"));
         Host.RunSeconds(4.1f);

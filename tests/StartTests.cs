@@ -21,6 +21,7 @@ public class StartTests : TestWorld {
         Assert.Equal(3, service.Profile.RespawnCharge);
         Assert.Equal(PlayFabStandIn.GetCoins(service.Profile.Id), service.Profile.Coins);
         Assert.Equal(100, service.Profile.Coins);
+        Assert.True(service.Profile.IsNewPlayer);
     }
 
     // The back-end goes down part-way through the game data, at the charges catalog; once it is up, Restart loads it afresh.

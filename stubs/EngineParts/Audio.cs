@@ -32,14 +32,16 @@ public class AudioSource : Behaviour {
 public class ParticleSystem : Component {
     [SerializeField] float m_Duration = 5;
     [SerializeField] bool m_Loop = true;
-    bool playing; float start, stoppedTime;
+    bool playing; float start;
 
     public bool isPlaying => playing && gameObject.activeInHierarchy && (m_Loop || Time.time - start < m_Duration);
-    public float time {
-        get { if (!isPlaying) return playing ? m_Duration : stoppedTime; float t = Time.time - start; return m_Loop ? t % m_Duration : t; }
-        set { if (isPlaying) start = Time.time - value; else stoppedTime = value; }
+    public void Play(bool withChildren = true) { foreach (var p in Systems(withChildren)) if (!p.isPlaying) { p.start = Time.time; p.playing = true; } }
+    public MainModule main => new MainModule(this);
+    public struct MainModule {
+        readonly ParticleSystem system;
+        internal MainModule(ParticleSystem system) { this.system = system; }
+        public float duration { set => system.m_Duration = value; }
     }
-    public void Play(bool withChildren = true) { foreach (var p in Systems(withChildren)) if (!p.isPlaying) { p.start = Time.time - p.stoppedTime; p.stoppedTime = 0; p.playing = true; } }
     ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
 }
 }

@@ -9,6 +9,7 @@ public class CanvasGroup : Behaviour {
     [SerializeField] float m_Alpha = 1;
     public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
     [field: SerializeField] public bool interactable { get; set; } = true;
+    [field: SerializeField] public bool blocksRaycasts { get; set; } = true;
 }
 }
 
