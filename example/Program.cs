@@ -20,7 +20,7 @@ public static class Program {
         // Other players' rooms on the multiplayer server, for the lobby's list.
         var settings = new RoomSettings();
         for (int i = 1; i <= 3; i++)
-            PhotonHost.AddLobbyRoom("Room " + i, 3 * i, settings.maxPlayers, new Hashtable { { "NB", 100 + i }, { "LV", settings.levels[i % settings.levels.Length] } });
+            PhotonHost.AddLobbyRoom("Room " + i, 3 * i, settings.maxPlayers, new Hashtable { { "NB", 100 + i }, { RoomProps.Level, settings.levels[i % settings.levels.Length] } });
         SceneManager.LoadScene(scene);
         Host.RunFrames(1);
         string line;

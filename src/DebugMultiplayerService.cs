@@ -49,7 +49,7 @@ public class DebugMultiplayerService : MonoBehaviour, IMultiplayerService
         {
             localPlayer = new PhotonPlayer(false, 1, "nickname");
             localPlayer.UserId = "1";
-            localPlayer.Set("TM", Team.Hunters);
+            localPlayer.Set(PlayerProps.Team, Team.Hunters);
             CreatePlayers(50, Team.Spectators);
             CreateRooms(10);
         }
@@ -109,7 +109,7 @@ public class DebugMultiplayerService : MonoBehaviour, IMultiplayerService
         {
             int ID = UnityEngine.Random.Range(0, int.MaxValue);
             PhotonPlayer player = new PhotonPlayer(false, ID, "Player"+ID);
-            player.Set("TM", team);
+            player.Set(PlayerProps.Team, team);
             players.Add(player);
         }
         return players;
@@ -124,7 +124,7 @@ public class DebugMultiplayerService : MonoBehaviour, IMultiplayerService
 
             Hashtable properties = new Hashtable();
             properties["NB"] = players;
-            properties["LV"] = Game.My.RoomSettings.levels[0];
+            properties[RoomProps.Level] = Game.My.RoomSettings.levels[0];
 
             RoomInfo room = new RoomInfo("room_"+players, properties);
             room.PlayerCount = UnityEngine.Random.Range(1, 11);

@@ -54,13 +54,13 @@ public class DebugScoreboard : MonoBehaviour
 
     public void OnRandomPlayerMarkAsDead()
     {
-        var alivePlayers = addedPlayers.Where(p => p.Get("AL", false)).ToList();
+        var alivePlayers = addedPlayers.Where(p => p.Get(PlayerProps.IsAlive, false)).ToList();
         if (alivePlayers.Count == 0) {
             return;
         }
 
         var player = alivePlayers[Random.Range(0, alivePlayers.Count)];
-        player.Set("AL", false);
+        player.Set(PlayerProps.IsAlive, false);
 
         scoreboard.OnPlayerDied(player);
     }
@@ -68,7 +68,7 @@ public class DebugScoreboard : MonoBehaviour
     public void OnRoundStarted()
     {
         foreach (var player in addedPlayers) {
-            player.Set("AL", true);
+            player.Set(PlayerProps.IsAlive, true);
         }
 
         scoreboard.OnRoundBegin();
@@ -80,9 +80,9 @@ public class DebugScoreboard : MonoBehaviour
         var playerName = "Player-" + playerId;
         var player = new PhotonPlayer(false, playerId, playerName);
         player.UserId = playerId.ToString();
-        player.Set("AL", true);
+        player.Set(PlayerProps.IsAlive, true);
         player.Set("SC", Random.Range(0, 10000));
-        player.Set("TM", team);
+        player.Set(PlayerProps.Team, team);
 
         return player;
     }

@@ -63,7 +63,7 @@ public class RoomClient : MonoBehaviour, IRoomHandler, ILocalPlayerHandler {
     }
 
     void LateUpdate() {
-        RoomState roomState = room.Get("ST",
+        RoomState roomState = room.Get(RoomProps.RoomState,
             RoomState.Idle);
         UpdateRoom(roomState);
 
@@ -125,17 +125,17 @@ public class RoomClient : MonoBehaviour, IRoomHandler, ILocalPlayerHandler {
 
     void UpdateRoom(RoomState roomState) {
         if (roomState == RoomState.RoundBegin) {
-            float roundBeginTime = room.Get("RB", 0f);
+            float roundBeginTime = room.Get(RoomProps.RoundBeginTime, 0f);
             float timeDelta = (float) PhotonNetwork.time - roundBeginTime;
             ui.gameHud.DisplayRoundTimeBegin(roomSettings.beginRoundTime - timeDelta);
         } else if (roomState == RoomState.RoundRun) {
-            float roundRunTime = room.Get("RR", 0f);
+            float roundRunTime = room.Get(RoomProps.RoundRunTime, 0f);
             float timeDelta = (float) PhotonNetwork.time - roundRunTime;
             ui.gameHud.DisplayRoundTime(roomSettings.roundTime - timeDelta);
         } else if (roomState == RoomState.RoundEnd) {
             ui.gameHud.DisplayRoundTime(0f);
         } else if (roomState == RoomState.MatchEnd) {
-            float endMatchTime = room.Get("ME", 0f);
+            float endMatchTime = room.Get(RoomProps.MatchEndTime, 0f);
             float timeDelta = (float) PhotonNetwork.time - endMatchTime;
             float secondsToEnd = Mathf.Max(0f, roomSettings.endMatchTime - timeDelta);
             ui.mvp.DisplayCountdown(secondsToEnd);
@@ -143,7 +143,7 @@ public class RoomClient : MonoBehaviour, IRoomHandler, ILocalPlayerHandler {
 
         if (gameView == GameView.Spectator) {
             if (roomState == RoomState.RoundRun) {
-                float roundRunTime = room.Get("RR", 0f);
+                float roundRunTime = room.Get(RoomProps.RoundRunTime, 0f);
                 float timeDelta = (float) PhotonNetwork.time - roundRunTime;
                 float roundSeconds = roomSettings.roundTime - timeDelta;
                 var lockRespawn = (roundSeconds < 25f);
@@ -160,7 +160,7 @@ public class RoomClient : MonoBehaviour, IRoomHandler, ILocalPlayerHandler {
         if (IsRoundActive() &&
             gameView != GameView.Spectator)
         {
-            Team team = localPlayer.Get("TM", Team.Spectators);
+            Team team = localPlayer.Get(PlayerProps.Team, Team.Spectators);
             if (spectatorMode.HasPlayersToSpectate(team)) {
                 EnterSpectatorView(team);
                 ui.spectatorHud.DisplayControls();
@@ -169,7 +169,7 @@ public class RoomClient : MonoBehaviour, IRoomHandler, ILocalPlayerHandler {
     }
 
     void OnRoomStateChanged() {
-        RoomState roomState = room.Get("ST",
+        RoomState roomState = room.Get(RoomProps.RoomState,
             RoomState.Idle);
 
         if (prevRoomState != null)
@@ -238,21 +238,21 @@ public class RoomClient : MonoBehaviour, IRoomHandler, ILocalPlayerHandler {
     }
 
     bool IsRoundActive() {
-        RoomState roomState = room.Get("ST", RoomState.Idle);
+        RoomState roomState = room.Get(RoomProps.RoomState, RoomState.Idle);
         return roomState == RoomState.RoundBegin ||
             roomState == RoomState.RoundRun ||
             roomState == RoomState.RoundEnd;
     }
 
     bool IsRoundRunning() {
-        RoomState roomState = room.Get("ST", RoomState.Idle);
+        RoomState roomState = room.Get(RoomProps.RoomState, RoomState.Idle);
         return roomState == RoomState.RoundRun;
     }
 
     bool CanRespawn() {
         if (spectateOnly || gameService.Profile.RespawnCharge <= 0)
             return false;
-        RoomState roomState = room.Get("ST", RoomState.Idle);
+        RoomState roomState = room.Get(RoomProps.RoomState, RoomState.Idle);
         return roomState == RoomState.RoundBegin ||
             roomState == RoomState.RoundRun;
     }
@@ -265,7 +265,7 @@ public class RoomClient : MonoBehaviour, IRoomHandler, ILocalPlayerHandler {
         if (Log.level >= LogLevel.Info) Debug.LogFormat("Room: player 'id{0}' joint to game", player.UserId);
 
         if (player.IsLocal && gameView == GameView.Welcome) {
-            Team team = localPlayer.Get("TM", Team.Spectators);
+            Team team = localPlayer.Get(PlayerProps.Team, Team.Spectators);
             if (spectatorMode.HasPlayersToSpectate(team)) {
                 EnterSpectatorView(team);
                 ui.spectatorHud.DisplayControls();
@@ -277,14 +277,14 @@ public class RoomClient : MonoBehaviour, IRoomHandler, ILocalPlayerHandler {
 
         if (!player.IsLocal)
             ui.gameFeed.OnPlayerJoinToGame(player.NickName,
-                player.Get("TM", Team.Spectators), false);
+                player.Get(PlayerProps.Team, Team.Spectators), false);
         ui.scoreboard.OnPlayerJoinToGame(player);
     }
 
     void IRoomHandler.OnPlayerLeftGame(PhotonPlayer player) {
         if (Log.level >= LogLevel.Info) Debug.LogFormat("Room: player 'id{0}' left the game", player.UserId);
 
-        var team = player.Get("TM", Team.Spectators);
+        var team = player.Get(PlayerProps.Team, Team.Spectators);
 
         if (!player.IsLocal && team != Team.Spectators)
             ui.gameFeed.OnPlayerLeftGame(player.NickName, team, false);
@@ -298,7 +298,7 @@ public class RoomClient : MonoBehaviour, IRoomHandler, ILocalPlayerHandler {
             gameService.ConsumeRespawnCharge();
 
         ui.gameFeed.OnPlayerRespawned(player.NickName,
-            player.Get("TM", Team.Spectators),
+            player.Get(PlayerProps.Team, Team.Spectators),
             player.IsLocal);
         ui.scoreboard.OnPlayerRespawned(player);
     }
@@ -313,7 +313,7 @@ public class RoomClient : MonoBehaviour, IRoomHandler, ILocalPlayerHandler {
         OnRoomStateChanged();
         deathsPerRound = 0;
 
-        Team team = localPlayer.Get<Team>("TM",
+        Team team = localPlayer.Get<Team>(PlayerProps.Team,
             Team.Spectators);
         analyticsService.OnRoundBegin(team.ToAnalytics());
     }
@@ -515,10 +515,10 @@ public class RoomClient : MonoBehaviour, IRoomHandler, ILocalPlayerHandler {
     void OnLocalPlayerDied() {
         if (Log.level >= LogLevel.Info) Debug.Log("Room: local player died");
 
-        localPlayer.Set("AL", false);
+        localPlayer.Set(PlayerProps.IsAlive, false);
         deathsPerRound++;
 
-        var team = localPlayer.Get("TM",
+        var team = localPlayer.Get(PlayerProps.Team,
             Team.Spectators);
         EnterSpectatorView(team);
         if (team == Team.Props)

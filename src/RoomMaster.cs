@@ -24,7 +24,7 @@ public class RoomMaster : MonoBehaviour {
         room = PhotonNetwork.room;
         roomSettings = Game.My.RoomSettings;
 
-        currentLevel = room.Get<string>("LV");
+        currentLevel = room.Get<string>(RoomProps.Level);
 
         propsSynchronizer.SetPropsToSync(SceneObject<Level>.Current.Props);
     }
@@ -46,7 +46,7 @@ public class RoomMaster : MonoBehaviour {
     }
 
     private void UpdateRoom(Room room) {
-        var state = room.Get("ST", RoomState.Idle);
+        var state = room.Get(RoomProps.RoomState, RoomState.Idle);
 
         if (state == RoomState.Idle) {
             if (CanBeginNewRound()) {
@@ -95,7 +95,7 @@ public class RoomMaster : MonoBehaviour {
             Debug.Log("Master: switch room to idle");
         }
 
-        room.Set("ST", RoomState.Idle);
+        room.Set(RoomProps.RoomState, RoomState.Idle);
 
         photonView.RPC("OnRoomIdle", PhotonTargets.All);
         PhotonNetwork.SendOutgoingCommands();
@@ -110,7 +110,7 @@ public class RoomMaster : MonoBehaviour {
         var hunters = 0;
         var props = 0;
         foreach (var player in PhotonNetwork.playerList) {
-            var team = player.Get("TM", Team.Spectators);
+            var team = player.Get(PlayerProps.Team, Team.Spectators);
             if (team == Team.Hunters) {
                 ++hunters;
             }
@@ -127,8 +127,8 @@ public class RoomMaster : MonoBehaviour {
         }
 
         var values = new ExitGames.Client.Photon.Hashtable {
-            {"ST", RoomState.RoundBegin},
-            {"RB", (float) PhotonNetwork.time},
+            {RoomProps.RoomState, RoomState.RoundBegin},
+            {RoomProps.RoundBeginTime, (float) PhotonNetwork.time},
             {"PA", PhotonNetwork.playerList.Length},
             {"RD", room.Get("RD", 0) + 1}
         };
@@ -153,7 +153,7 @@ public class RoomMaster : MonoBehaviour {
     }
 
     private bool IsRoundBegan(Room room) {
-        var beginTime = room.Get("RB", 0f);
+        var beginTime = room.Get(RoomProps.RoundBeginTime, 0f);
         var dt = (float)PhotonNetwork.time - beginTime;
         return dt >= roomSettings.beginRoundTime;
     }
@@ -164,8 +164,8 @@ public class RoomMaster : MonoBehaviour {
         }
 
         var values = new ExitGames.Client.Photon.Hashtable {
-            {"ST", RoomState.RoundRun},
-            {"RR", (float) PhotonNetwork.time}
+            {RoomProps.RoomState, RoomState.RoundRun},
+            {RoomProps.RoundRunTime, (float) PhotonNetwork.time}
         };
         room.SetCustomProperties(values);
 
@@ -179,7 +179,7 @@ public class RoomMaster : MonoBehaviour {
     }
 
     private bool IsRoundCameToEnd(Room room) {
-        var runTime = room.Get("RR", 0f);
+        var runTime = room.Get(RoomProps.RoundRunTime, 0f);
         var dt = (float)PhotonNetwork.time - runTime;
         if (dt >= roomSettings.roundTime) {
             return true;
@@ -191,7 +191,7 @@ public class RoomMaster : MonoBehaviour {
             var huntersAlive = 0;
             var propsAlive = 0;
             foreach (var player in PhotonNetwork.playerList) {
-                var team = player.Get("TM", Team.Spectators);
+                var team = player.Get(PlayerProps.Team, Team.Spectators);
                 if (team == Team.Hunters) {
                     ++hunters;
                 }
@@ -199,7 +199,7 @@ public class RoomMaster : MonoBehaviour {
                     ++props;
                 }
 
-                var alive = player.Get("AL", false);
+                var alive = player.Get(PlayerProps.IsAlive, false);
                 if (alive && team == Team.Hunters) {
                     ++huntersAlive;
                 }
@@ -219,7 +219,7 @@ public class RoomMaster : MonoBehaviour {
     }
 
     private bool IsRoundEnded() {
-        var endTime = room.Get("RE", 0f);
+        var endTime = room.Get(RoomProps.RoundEndTime, 0f);
         var dt = (float) PhotonNetwork.time - endTime;
         return dt >= roomSettings.endRoundTime;
     }
@@ -230,8 +230,8 @@ public class RoomMaster : MonoBehaviour {
         }
 
         var values = new ExitGames.Client.Photon.Hashtable {
-            {"ST", RoomState.RoundEnd},
-            {"RE", (float) PhotonNetwork.time}
+            {RoomProps.RoomState, RoomState.RoundEnd},
+            {RoomProps.RoundEndTime, (float) PhotonNetwork.time}
         };
         var winner = WhoWon();
         values.Add("RW", winner);
@@ -252,7 +252,7 @@ public class RoomMaster : MonoBehaviour {
     }
 
     private bool IsMatchEnded(Room room) {
-        var endTime = room.Get("ME", 0f);
+        var endTime = room.Get(RoomProps.MatchEndTime, 0f);
         var dt = (float)PhotonNetwork.time - endTime;
         return dt >= roomSettings.endMatchTime;
     }
@@ -263,8 +263,8 @@ public class RoomMaster : MonoBehaviour {
         }
 
         var values = new ExitGames.Client.Photon.Hashtable {
-            {"ST", RoomState.MatchEnd},
-            {"ME", (float) PhotonNetwork.time}
+            {RoomProps.RoomState, RoomState.MatchEnd},
+            {RoomProps.MatchEndTime, (float) PhotonNetwork.time}
         };
 
         var mvp = SelectMatchMvp();
@@ -274,7 +274,7 @@ public class RoomMaster : MonoBehaviour {
 
         foreach (var player in PhotonNetwork.playerList) {
             var props = new ExitGames.Client.Photon.Hashtable {
-                {"AL", false},
+                {PlayerProps.IsAlive, false},
                 {"SM", 0}
             };
             player.SetCustomProperties(props);
@@ -292,7 +292,7 @@ public class RoomMaster : MonoBehaviour {
     }
 
     private bool IsLevelSwitched(Room room) {
-        var level = room.Get<string>("LV");
+        var level = room.Get<string>(RoomProps.Level);
         return currentLevel == level;
     }
 
@@ -336,7 +336,7 @@ public class RoomMaster : MonoBehaviour {
             Debug.LogFormat("Master: player 'id{0}' join to game", player.UserId);
         }
 
-        var team = player.Get("TM", Team.Spectators);
+        var team = player.Get(PlayerProps.Team, Team.Spectators);
         if (team != Team.Spectators) {
             return;
         }
@@ -367,7 +367,7 @@ public class RoomMaster : MonoBehaviour {
             team = Team.Props;
         }
 
-        player.Set("TM", team);
+        player.Set(PlayerProps.Team, team);
     }
 
     public void RequestRespawn() {
@@ -380,20 +380,20 @@ public class RoomMaster : MonoBehaviour {
             return;
         }
 
-        var alive = player.Get("AL", false);
+        var alive = player.Get(PlayerProps.IsAlive, false);
         if (alive) {
             return;
         }
         
-        var team = player.Get("TM", Team.Spectators);
-        var state = room.Get("ST", RoomState.Idle);
+        var team = player.Get(PlayerProps.Team, Team.Spectators);
+        var state = room.Get(RoomProps.RoomState, RoomState.Idle);
         if (team == Team.Props && state == RoomState.RoundRun) {
-            var roundRunTime = room.Get("RR", 0f);
+            var roundRunTime = room.Get(RoomProps.RoundRunTime, 0f);
             var roundTime = (float) PhotonNetwork.time - roundRunTime;
             var roundTimeLeft = roomSettings.roundTime - roundTime;
             if (roundTimeLeft < roomSettings.overtime) {
                 var overtime = roomSettings.overtime - Mathf.Max(0f, roundTimeLeft);
-                room.Set("RR", roundRunTime + overtime);
+                room.Set(RoomProps.RoundRunTime, roundRunTime + overtime);
 
                 photonView.RPC("OnOvertime", PhotonTargets.All, overtime);
             }
@@ -424,8 +424,8 @@ public class RoomMaster : MonoBehaviour {
         }
 
         var values = new ExitGames.Client.Photon.Hashtable {
-            {"LV", nextLevel},
-            {"ST", RoomState.LevelSwitch}
+            {RoomProps.Level, nextLevel},
+            {RoomProps.RoomState, RoomState.LevelSwitch}
         };
         room.SetCustomProperties(values);
         
@@ -441,7 +441,7 @@ public class RoomMaster : MonoBehaviour {
     }
 
     private IEnumerator LevelSwitching() {
-        var newLevel = room.Get<string>("LV");
+        var newLevel = room.Get<string>(RoomProps.Level);
         if (currentLevel == newLevel) {
             yield break;
         }
@@ -492,11 +492,11 @@ public class RoomMaster : MonoBehaviour {
         while (Mathf.Abs(hunters - props) >= 2) {
             if (hunters > props + 1) {
                 var hunter = TeamUtility.GetRandomPlayerIn(Team.Hunters);
-                hunter.Set("TM", Team.Props);
+                hunter.Set(PlayerProps.Team, Team.Props);
             }
             else if (props > hunters + 1) {
                 var prop = TeamUtility.GetRandomPlayerIn(Team.Props);
-                prop.Set("TM", Team.Hunters);
+                prop.Set(PlayerProps.Team, Team.Hunters);
             }
             
             hunters = TeamUtility.CountPlayersIn(Team.Hunters);
@@ -517,10 +517,10 @@ public class RoomMaster : MonoBehaviour {
         }
 
         foreach (var player in PhotonNetwork.playerList) {
-            var team = player.Get("TM", Team.Spectators);
+            var team = player.Get(PlayerProps.Team, Team.Spectators);
             if (team != Team.Spectators) {
                 var newTeam = team == Team.Hunters ? Team.Props : Team.Hunters;
-                player.Set("TM", newTeam);
+                player.Set(PlayerProps.Team, newTeam);
             }
         }
     }

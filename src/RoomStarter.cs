@@ -38,7 +38,7 @@ public class RoomStarter : MonoBehaviour {
             return;
         }
 
-        var level = PhotonNetwork.room.Get<string>("LV");
+        var level = PhotonNetwork.room.Get<string>(RoomProps.Level);
         if (Log.level >= LogLevel.Debug) {
             Debug.LogFormat("Load level '{0}'", level);
         }
@@ -88,8 +88,8 @@ public class RoomStarter : MonoBehaviour {
 
         var roomProps = new ExitGames.Client.Photon.Hashtable();
         roomProps["NB"] = Random.Range(100, 1000);
-        roomProps["LV"] = Game.My.RoomSettings.levels[0];
-        roomProps["ST"] = RoomState.Idle;
+        roomProps[RoomProps.Level] = Game.My.RoomSettings.levels[0];
+        roomProps[RoomProps.RoomState] = RoomState.Idle;
         var roomOptions = new RoomOptions {
             PublishUserId = true,
             MaxPlayers = (byte)Game.My.RoomSettings.maxPlayers,
@@ -111,8 +111,8 @@ public class RoomStarter : MonoBehaviour {
 
         var props = new ExitGames.Client.Photon.Hashtable {
             {"SO", false},
-            {"TM", Team.Spectators},
-            {"AL", false},
+            {PlayerProps.Team, Team.Spectators},
+            {PlayerProps.IsAlive, false},
             {"SC", 0},
             {"SM", 0},
             {"AV", Game.My.Service.Profile.Avatar},

@@ -17,7 +17,7 @@ public class Scoreboard : MonoBehaviour
 	{
 		foreach (var player in PhotonNetwork.playerList)
 		{
-			if (player.Get("TM", Team.Spectators) != Team.Spectators)
+			if (player.Get(PlayerProps.Team, Team.Spectators) != Team.Spectators)
 			{
 				OnPlayerJoinToGame(player);
 			}
@@ -35,7 +35,7 @@ public class Scoreboard : MonoBehaviour
 		}
 
 		row.DisplayPlayer(player);
-		row.DisplayAlive(player.Get("AL", false));
+		row.DisplayAlive(player.Get(PlayerProps.IsAlive, false));
 		Place(row);
 	}
 
@@ -91,7 +91,7 @@ public class Scoreboard : MonoBehaviour
 
 	private void Place(ScoreboardRow row)
 	{
-		var list = row.Player.Get("TM", Team.Spectators) == Team.Hunters ? huntersList : propsList;
+		var list = row.Player.Get(PlayerProps.Team, Team.Spectators) == Team.Hunters ? huntersList : propsList;
 		row.transform.SetParent(list, false);
 		row.DisplayScore(row.Player.Get("SC", 0));
 		Sort(list);

@@ -51,7 +51,7 @@ public class RoomRulesTests : TestWorld {
         bob.Set("SM", 5);
         WaitFor(RoomState.MatchEnd);
         Assert.Equal(bob.UserId, PhotonNetwork.room.Get<string[]>("MP")[0]);
-        Assert.Equal((0, false), (bob.Get("SM", -1), bob.Get("AL", true)));
+        Assert.Equal((0, false), (bob.Get("SM", -1), bob.Get(PlayerProps.IsAlive, true)));
         WaitFor(RoomState.LevelSwitch);
         WaitFor(RoomState.RoundBegin);
         var level = Game.My.RoomSettings.levels[1];
@@ -104,13 +104,13 @@ public class RoomRulesTests : TestWorld {
         Assert.Equal(Team.Props, TeamOf(PhotonNetwork.player));
         Host.RunSeconds(diesAfter);
         Find<Prop>().TakeDamage(1000, DamageType.Bullet);
-        var (runTime, charges) = (PhotonNetwork.room.Get("RR", 0f), Game.My.Service.Profile.RespawnCharge);
+        var (runTime, charges) = (PhotonNetwork.room.Get(RoomProps.RoundRunTime, 0f), Game.My.Service.Profile.RespawnCharge);
         Host.RunSeconds(4.1f);
         Do("click RespawnButton");
         Host.RunFrames(1);
-        var left = settings.roundTime - ((float)PhotonNetwork.time - PhotonNetwork.room.Get("RR", 0f));
+        var left = settings.roundTime - ((float)PhotonNetwork.time - PhotonNetwork.room.Get(RoomProps.RoundRunTime, 0f));
         if (extended) Assert.Equal(settings.overtime, left, 0.1f);
-        else Assert.Equal(runTime, PhotonNetwork.room.Get("RR", 0f));
+        else Assert.Equal(runTime, PhotonNetwork.room.Get(RoomProps.RoundRunTime, 0f));
         Assert.Equal(extended, Obj("GameHUD/Overtime") != null);
         Assert.Equal(charges - 1, Game.My.Service.Profile.RespawnCharge);
         Assert.True(Find<Prop>().Alive);
