@@ -9,15 +9,15 @@ public class CheatWatcher : MonoBehaviour
 
 
 
-    public void OnObscuredDetected() { OnCheatDected("obscured"); }
+    public void OnObscuredDetected() { OnCheatDetected("obscured"); }
 
-    public void OnSpeedHackDetected() { OnCheatDected("speed_hack"); }
+    public void OnSpeedHackDetected() { OnCheatDetected("speed_hack"); }
 
-    public void OnWallHackDetected() { OnCheatDected("wall_hack"); }
+    public void OnWallHackDetected() { OnCheatDetected("wall_hack"); }
 
 
 
-    private void OnCheatDected(string cheatCode)
+    private void OnCheatDetected(string cheatCode)
     {
         if (Log.level >= Debug.Level.Info) { Debug.LogWarning("Detect cheat: " + cheatCode); }
         SceneSingleton<GameWatcher>.Instance.ReportCheating();

@@ -102,10 +102,10 @@ public class DebugMultiplayerService : MonoBehaviour, IMultiplayerService
         return this;
     }
 
-    private List<PhotonPlayer> GeneratePlayers(int cout, Team team = Team.Spectators)
+    private List<PhotonPlayer> GeneratePlayers(int count, Team team = Team.Spectators)
     {
         List<PhotonPlayer> players = new List<PhotonPlayer>();
-        for(int i=0; i<cout; i++)
+        for(int i=0; i<count; i++)
         {
             int ID = UnityEngine.Random.Range(0, int.MaxValue);
             PhotonPlayer player = new PhotonPlayer(false, ID, "Player"+ID);
@@ -115,10 +115,10 @@ public class DebugMultiplayerService : MonoBehaviour, IMultiplayerService
         return players;
     }
 
-    private List<RoomInfo> GenerateRooms(int cout)
+    private List<RoomInfo> GenerateRooms(int count)
     {
         List<RoomInfo> rooms = new List<RoomInfo>();
-        for (int i = 0; i < cout; i++)
+        for (int i = 0; i < count; i++)
         {
             int players = UnityEngine.Random.Range(100, 1000);
 

@@ -27,5 +27,5 @@ public static class GameInput
 
     public static bool IsDisguise() { return Input.GetKeyDown(KeyCode.E); }
 
-    public static bool IsRotaing() { return Input.GetMouseButton(1); }
+    public static bool IsRotating() { return Input.GetMouseButton(1); }
 }

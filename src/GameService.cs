@@ -27,8 +27,8 @@ public class GameService : MonoBehaviour, IGameService, IStoreListener
     private IStoreController storeController;
     private Action<PurchaseResult> purchaseCallback;
 
-    private int MinNicknameLenght = 3;
-    private int MaxNicknameLenght = 12;
+    private int MinNicknameLength = 3;
+    private int MaxNicknameLength = 12;
 
     private Dictionary<string, CoinsPack> coinsPacksByName = new Dictionary<string, CoinsPack>();
     private Dictionary<string, ChargesPack> chargesPacksByName = new Dictionary<string, ChargesPack>();
@@ -154,7 +154,7 @@ public class GameService : MonoBehaviour, IGameService, IStoreListener
     {
         if (Log.level >= LogLevel.Info) Debug.Log("Service: load actual game version");
 
-        if (CheckIfNotLoggendIn())
+        if (CheckIfNotLoggedIn())
         {
             callback(false);
             return;
@@ -180,7 +180,7 @@ public class GameService : MonoBehaviour, IGameService, IStoreListener
     {
         if (Log.level >= LogLevel.Info) Debug.Log("Service: load game data...");
         
-        if (CheckIfNotLoggendIn())
+        if (CheckIfNotLoggedIn())
         {
             callback(false);
             return;
@@ -331,7 +331,7 @@ public class GameService : MonoBehaviour, IGameService, IStoreListener
     {
         if (Log.level >= LogLevel.Info) Debug.Log("Service: load player data...");
         
-        if (CheckIfNotLoggendIn())
+        if (CheckIfNotLoggedIn())
         {
             callback(false);
             return;
@@ -531,7 +531,7 @@ public class GameService : MonoBehaviour, IGameService, IStoreListener
     {
         if(string.IsNullOrEmpty(nickname)) return false;
         var name = nickname.Trim();
-        return name.Length >= MinNicknameLenght && name.Length <= MaxNicknameLenght;
+        return name.Length >= MinNicknameLength && name.Length <= MaxNicknameLength;
     }
 
     public void SetNickname(string nickname) 
@@ -859,7 +859,7 @@ public class GameService : MonoBehaviour, IGameService, IStoreListener
     }
     #endregion
 
-    private bool CheckIfNotLoggendIn()
+    private bool CheckIfNotLoggedIn()
     {
         if (!loggedIn)
         {

@@ -96,8 +96,8 @@ public class HunterControl : MonoBehaviour {
     var aimRay = playerCamera.Source.ScreenPointToRay(aim.position);
     var weapon = hunterShooting.WeaponInHand;
     RaycastHit hit;
-    var hasHited = Physics.Raycast(aimRay, out hit, weapon.Range, enemyLayer);
-    if (hasHited && hit.transform.tag == "Player") {
+    var hasHit = Physics.Raycast(aimRay, out hit, weapon.Range, enemyLayer);
+    if (hasHit && hit.transform.tag == "Player") {
       aimedProp = hit.transform.GetComponentInParent<Prop>();
     } else {
       aimedProp = null;

@@ -57,15 +57,15 @@ public class HunterHUD : MonoBehaviour
 		ammoBar.fillAmount = (float)current / (float)max;
 	}
 
-	public void DisplayCharge(int cout)
+	public void DisplayCharge(int count)
 	{
 		// Caps the text at 99, so non-negative counts never exceed two digits.
-		if (cout >= 100)
+		if (count >= 100)
 		{
-			cout = 99;
+			count = 99;
 		}
 
-		chargeText.text = cout.ToString();
+		chargeText.text = count.ToString();
 	}
 
 	public void DisplayAbilityCooldown(float current, float max)

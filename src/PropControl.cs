@@ -113,7 +113,7 @@ public class PropControl : MonoBehaviour {
 			TryDisguise();
 		}
 
-		if (GameInput.IsRotaing()) {
+		if (GameInput.IsRotating()) {
 			playerCamera.CanControl = false;
 			propVisuals.Rotate(GameInput.LookVector.x * rotationSensitivity);
 		} else {

@@ -36,7 +36,7 @@ public class SettingsWindow : MonoBehaviour {
         volumeSlider.onValueChanged.AddListener(OnVolumeChanged);
 
         foreach (var language in languages) {
-            language.onValueChanged.AddListener(OnLaguageChanged);
+            language.onValueChanged.AddListener(OnLanguageChanged);
         }
     }
     void OnEnable() {
@@ -82,7 +82,7 @@ public class SettingsWindow : MonoBehaviour {
     /// Switching toggles in the group fires once for the one turned off and once for the one turned
     /// on; only the "on" call proceeds.
     /// </summary>
-    void OnLaguageChanged(bool on) {
+    void OnLanguageChanged(bool on) {
         if (!on) {
             return;
         }

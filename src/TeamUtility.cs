@@ -94,11 +94,11 @@ public static class TeamUtility {
             }
         }
 
-        var avalable = currentTeam == Team.Spectators && (htotal > 0 || ptotal > 0)
+        var available = currentTeam == Team.Spectators && (htotal > 0 || ptotal > 0)
                        || currentTeam == Team.Hunters && (htotal > 1 || ptotal > 0)
                        || currentTeam == Team.Props && (htotal > 0 || ptotal > 1);
 
-        if (!avalable) {
+        if (!available) {
             return true;
         }
 
@@ -120,7 +120,7 @@ public static class TeamUtility {
             return false;
         }
         
-        if (currentTeam == Team.Spectators && avalable) {
+        if (currentTeam == Team.Spectators && available) {
             var isHuntersEmpty = htotal == 0;
             var isPropsEmpty = ptotal == 0;
             var disableSpectatorToEmptyOtherTeam = selectedTeam == Team.Hunters && isPropsEmpty || selectedTeam == Team.Props && isHuntersEmpty;
