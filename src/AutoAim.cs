@@ -45,8 +45,8 @@ public class AutoAim : MonoBehaviour
                 speed = nearAimSpeed;
             }
 
-            float worldDistance = (screenOrigin - screenPoint).magnitude;
-            if (worldDistance >= maxAimDistance)
+            float screenDistance = (screenOrigin - screenPoint).magnitude;
+            if (screenDistance >= maxAimDistance)
             {
                 return;
             }
@@ -71,8 +71,8 @@ public class AutoAim : MonoBehaviour
                 direction.y = 0;
             }
 
-            playerCamera.Rotation += direction.x * worldDistance * speed * Time.deltaTime;
-            playerCamera.Tilt += -direction.y * worldDistance * speed * Time.deltaTime;
+            playerCamera.Rotation += direction.x * screenDistance * speed * Time.deltaTime;
+            playerCamera.Tilt += -direction.y * screenDistance * speed * Time.deltaTime;
         }
     }
 
@@ -88,8 +88,8 @@ public class AutoAim : MonoBehaviour
                 continue;
             }
 
-            Vector3 screenPoint = sourceCamera.WorldToViewportPoint(prop.Center);
-            if (screenPoint.x <= 0f || screenPoint.x >= 1f || screenPoint.y <= 0f || screenPoint.y >= 1f || screenPoint.z <= 0f)
+            Vector3 viewportPoint = sourceCamera.WorldToViewportPoint(prop.Center);
+            if (viewportPoint.x <= 0f || viewportPoint.x >= 1f || viewportPoint.y <= 0f || viewportPoint.y >= 1f || viewportPoint.z <= 0f)
             {
                 continue;
             }

@@ -120,13 +120,13 @@ public class DebugMultiplayerService : MonoBehaviour, IMultiplayerService
         List<RoomInfo> rooms = new List<RoomInfo>();
         for (int i = 0; i < count; i++)
         {
-            int players = UnityEngine.Random.Range(100, 1000);
+            int roomNumber = UnityEngine.Random.Range(100, 1000);
 
             Hashtable properties = new Hashtable();
-            properties["NB"] = players;
+            properties["NB"] = roomNumber;
             properties[RoomProps.Level] = Game.My.RoomSettings.levels[0];
 
-            RoomInfo room = new RoomInfo("room_"+players, properties);
+            RoomInfo room = new RoomInfo("room_"+roomNumber, properties);
             room.PlayerCount = UnityEngine.Random.Range(1, 11);
             room.MaxPlayers = 10;
             if (UnityEngine.Random.value <= 0.5f) { room.PlayerCount = room.MaxPlayers; }

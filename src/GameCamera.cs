@@ -75,11 +75,11 @@ public abstract class GameCamera : MonoBehaviour
 
     public void SetHorizontalLimit(float origin, float limit)
     {
-        float min = MathUtility.ClampAngle(origin + limit, -360f, 360f);
-        float max = MathUtility.ClampAngle(min - limit * 2, -360f, 360f);
+        float max = MathUtility.ClampAngle(origin + limit, -360f, 360f);
+        float min = MathUtility.ClampAngle(max - limit * 2, -360f, 360f);
 
-        horizontalMin = max;
-        horizontalMax = min;
+        horizontalMin = min;
+        horizontalMax = max;
     }
 
 

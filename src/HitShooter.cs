@@ -30,23 +30,23 @@ public abstract class HitShooter : MonoBehaviour, IWeaponShooter
     /// </summary>
     protected void OnHit(RaycastHit hitInfo, int damage)
     {
-        Transform check = hitInfo.transform;
+        Transform hitTransform = hitInfo.transform;
 
         // A collider on a child of a Prop-tagged object counts as that object; only one parent
         // level is checked.
-        if (check.parent != null &&
-            check.parent.tag == "Prop") {
-            check = check.parent;
+        if (hitTransform.parent != null &&
+            hitTransform.parent.tag == "Prop") {
+            hitTransform = hitTransform.parent;
         }
 
         // Any other tag is ignored and no damage is dealt.
-        if (check.tag == "Player") {
+        if (hitTransform.tag == "Player") {
             // Searches this object and its parents for the Prop.
-            Prop prop = check.GetComponentInParent<Prop>();
+            Prop prop = hitTransform.GetComponentInParent<Prop>();
             weapon.Damager.DamagePropPlayer(prop, damage);
         }
-        else if (check.tag == "Prop") {
-            PropItem item = check.GetComponent<PropItem>();
+        else if (hitTransform.tag == "Prop") {
+            PropItem item = hitTransform.GetComponent<PropItem>();
             weapon.Damager.DamagePropItem(item, damage);
         }
     }

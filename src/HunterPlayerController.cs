@@ -103,8 +103,8 @@ public class HunterPlayerController : MonoBehaviour, IPlayerController, IHunterO
     void UpdateHud()
     {
         hunterHud.DisplayHealth(hunter.Health, hunter.MaxHealth);
-        var wih = hunterShooting.WeaponInHand;
-        hunterHud.DisplayAmmo(wih.Ammo, wih.AmmoCapacity);
+        var weaponInHand = hunterShooting.WeaponInHand;
+        hunterHud.DisplayAmmo(weaponInHand.Ammo, weaponInHand.AmmoCapacity);
         hunterHud.DisplayCharge(this.gameService.Profile.AbilityCharge);
         hunterHud.DisplayAbilityCooldown(nextAbilityTime - Time.unscaledTime, mechanicsSettings.grenadeCooldown);
     }

@@ -99,13 +99,13 @@ public class PlayerMovement : MonoBehaviour {
 
       var flags = controller.Move(moveDir * Time.deltaTime);
 
-      var stoopedBecauseOfSomething = (flags & CollisionFlags.Above) != 0 || (flags & CollisionFlags.Below) != 0;
-      if (stoopedBecauseOfSomething) {
+      var hitCeilingOrGround = (flags & CollisionFlags.Above) != 0 || (flags & CollisionFlags.Below) != 0;
+      if (hitCeilingOrGround) {
          velocityY = 0.0f;
       }
 
-      var inputDirection = controller.velocity;
-      moving = inputDirection.x != 0 || inputDirection.z != 0;
+      var velocity = controller.velocity;
+      moving = velocity.x != 0 || velocity.z != 0;
       grounded = controller.isGrounded;
    }
 

@@ -57,19 +57,19 @@ public class PlayersInGame {
 
       var curId = current.Id;
 
-      var min = int.MaxValue;
-      var min0 = curId;
+      var nextId = int.MaxValue;
+      var lowestId = curId;
       foreach (var id in PlayerById.Keys) {
-         if (id < min0) {
-            min0 = id;
+         if (id < lowestId) {
+            lowestId = id;
          } else if (id > curId) {
-            if (id < min) {
-               min = id;
+            if (id < nextId) {
+               nextId = id;
             }
          }
       }
 
-      return min != int.MaxValue ? PlayerById[min] : PlayerById[min0];
+      return nextId != int.MaxValue ? PlayerById[nextId] : PlayerById[lowestId];
    }
 
    public static IPlayerInGame FindPrevPlayer(IPlayerInGame current) {
@@ -77,20 +77,20 @@ public class PlayersInGame {
 
       var curId = current.Id;
 
-      var min = int.MinValue;
-      var max1 = curId;
+      var prevId = int.MinValue;
+      var highestId = curId;
 
       foreach (var id in PlayerById.Keys) {
-         if (id > max1) {
-            max1 = id;
-         } else if (id > min) {
+         if (id > highestId) {
+            highestId = id;
+         } else if (id > prevId) {
             if (id < curId) {
-              min = id;
+              prevId = id;
             }
          }
       }
 
-      return min != int.MinValue ? PlayerById[min] : PlayerById[max1];
+      return prevId != int.MinValue ? PlayerById[prevId] : PlayerById[highestId];
    }
 
 }

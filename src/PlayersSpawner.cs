@@ -50,8 +50,8 @@ public class PlayersSpawner : MonoBehaviour {
                 SpawnHunter(player, sp.position, rotation);
             }
             else if (team == Team.Props) {
-                PropItem propItemId = propsItemsToSpawn[spawnProp++];
-                SpawnProp(player, propItemId.netId);
+                PropItem propItem = propsItemsToSpawn[spawnProp++];
+                SpawnProp(player, propItem.netId);
             }
         }
     }
@@ -109,9 +109,9 @@ public class PlayersSpawner : MonoBehaviour {
             Vector3 pos = p.transform.position;
             pos.y += spawnSphereRadius;
             Collider[] hits = Physics.OverlapSphere(pos, spawnSphereRadius, propPlayerLayer);
-            var hasSpace = hits.Length > 0;
+            var isOccupied = hits.Length > 0;
 
-            if (!hasSpace) {
+            if (!isOccupied) {
                 return p;
             }
         }

@@ -233,9 +233,9 @@ public class Prop : MonoBehaviour, IPlayerInGame {
    }
 
    public bool CanDisguise(PropItem propItem) {
-      var propSize = propItem.GetComponent<MeshFilter>().sharedMesh.bounds.size.z;
+      var propHeight = propItem.GetComponent<MeshFilter>().sharedMesh.bounds.size.z;
       var raycast = new Ray(transform.position, Vector3.up);
-      if (Physics.Raycast(raycast, propSize, disguiseObstacleLayer)) {
+      if (Physics.Raycast(raycast, propHeight, disguiseObstacleLayer)) {
          return false;
       }
       return true;

@@ -82,21 +82,21 @@ public static class TeamUtility {
             return false;
         }
         
-        int htotal = 0;
-        int ptotal = 0;
+        int huntersTotal = 0;
+        int propsTotal = 0;
         
-        foreach (PhotonPlayer p in players) {
-            var pt = p.Get<Team>(PlayerProps.Team, Team.Spectators);
-            if (pt == Team.Hunters) {
-                htotal++;
-            } else if (pt == Team.Props) {
-                ptotal++;
+        foreach (PhotonPlayer player in players) {
+            var playerTeam = player.Get<Team>(PlayerProps.Team, Team.Spectators);
+            if (playerTeam == Team.Hunters) {
+                huntersTotal++;
+            } else if (playerTeam == Team.Props) {
+                propsTotal++;
             }
         }
 
-        var available = currentTeam == Team.Spectators && (htotal > 0 || ptotal > 0)
-                       || currentTeam == Team.Hunters && (htotal > 1 || ptotal > 0)
-                       || currentTeam == Team.Props && (htotal > 0 || ptotal > 1);
+        var available = currentTeam == Team.Spectators && (huntersTotal > 0 || propsTotal > 0)
+                       || currentTeam == Team.Hunters && (huntersTotal > 1 || propsTotal > 0)
+                       || currentTeam == Team.Props && (huntersTotal > 0 || propsTotal > 1);
 
         if (!available) {
             return true;
@@ -104,25 +104,25 @@ public static class TeamUtility {
 
         int max = (room.MaxPlayers / 2);
 
-        var hunterIsFull = htotal >= max;
-        var propIsFull = ptotal >= max;
+        var hunterIsFull = huntersTotal >= max;
+        var propIsFull = propsTotal >= max;
         
-        var cannotCurrentTeamGrow = (selectedTeam == Team.Hunters && hunterIsFull) ||
-                                    (selectedTeam == Team.Props && propIsFull);
+        var isSelectedTeamFull = (selectedTeam == Team.Hunters && hunterIsFull) ||
+                                 (selectedTeam == Team.Props && propIsFull);
 
-        if (cannotCurrentTeamGrow) {
+        if (isSelectedTeamFull) {
             return false;
         }
         
-        var preventToEmptyTeam = (currentTeam == Team.Hunters && htotal == 1) || (currentTeam == Team.Props &&
-                                                                                  ptotal == 1);
+        var preventToEmptyTeam = (currentTeam == Team.Hunters && huntersTotal == 1) || (currentTeam == Team.Props &&
+                                                                                        propsTotal == 1);
         if (preventToEmptyTeam) {
             return false;
         }
         
         if (currentTeam == Team.Spectators && available) {
-            var isHuntersEmpty = htotal == 0;
-            var isPropsEmpty = ptotal == 0;
+            var isHuntersEmpty = huntersTotal == 0;
+            var isPropsEmpty = propsTotal == 0;
             var disableSpectatorToEmptyOtherTeam = selectedTeam == Team.Hunters && isPropsEmpty || selectedTeam == Team.Props && isHuntersEmpty;
             if (disableSpectatorToEmptyOtherTeam) {
                 return false;

@@ -254,10 +254,9 @@ public class ThirdPersonHUD : MonoBehaviour
 				continue;
 			}
 
-			// True for every prop; the hunter check happens inside.
-			bool hunterSeeingProp = playerInGame.Kind == PlayerKind.Prop;
+			bool isProp = playerInGame.Kind == PlayerKind.Prop;
 
-			if (hunterSeeingProp)
+			if (isProp)
 			{
 				var prop = playerInGame as Prop;
 
