@@ -70,8 +70,7 @@ public class ErrorPopup : MonoBehaviour {
             backButton.gameObject.SetActive(true);
         }
         
-        var message = ErrorTypeToMessage(errorType);
-        messageText.text = message;
+        messageText.text = ErrorTypeToMessage(errorType);
     }
     #endregion
 

@@ -97,7 +97,7 @@ public class Grenade : MonoBehaviour {
                 distance = explosionRadius;
 
             var relation = distance / explosionRadius;
-            var damage = maxDamage + (float) relation * (minDamage - maxDamage);
+            var damage = maxDamage + relation * (minDamage - maxDamage);
 
             Damager.ExplodePropPlayer(prop, (int) damage);
         }

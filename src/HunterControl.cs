@@ -153,8 +153,7 @@ public class HunterControl : MonoBehaviour {
     var right = cameraTransform.right;
     right.y = 0;
     right = right.normalized * moveVector.x;
-    var moveDirection = Vector3.ClampMagnitude(forward + right, 1);
-    return moveDirection;
+    return Vector3.ClampMagnitude(forward + right, 1);
   }
 
   private Ray GetAimRay() {

@@ -82,8 +82,8 @@ public class HunterShooting : MonoBehaviour, IWeaponOwner, IWeaponDamager, IWeap
 
   private IEnumerator GrenadeThrowing() {
     yield return new WaitForSecondsRealtime(throwGrenadeDelay);
-    Vector3 shootVector = InputShootRay.origin + InputShootRay.direction * 10f;
-    Vector3 throwVector = shootVector - grenadeLauncher.position;
+    Vector3 aimPoint = InputShootRay.origin + InputShootRay.direction * 10f;
+    Vector3 throwVector = aimPoint - grenadeLauncher.position;
     throwVector.Normalize();
     throwVector *= throwGrenadeSpeed;
     throwVector.y += upwardGrenadeForce;
@@ -92,7 +92,7 @@ public class HunterShooting : MonoBehaviour, IWeaponOwner, IWeaponDamager, IWeap
     if (PhotonNetwork.offlineMode) {
       grenade = Instantiate(grenadePrefab, grenadeLauncher.position, Quaternion.identity);
     } else {
-      grenade = PhotonNetwork.Instantiate(grenadePrefab.name, grenadeLauncher.position, Quaternion.identity, default);
+      grenade = PhotonNetwork.Instantiate(grenadePrefab.name, grenadeLauncher.position, Quaternion.identity, 0);
     }
     grenade.GetComponent<Rigidbody>().velocity = throwVector;
     grenade.GetComponent<Grenade>().Damager = this;

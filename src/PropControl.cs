@@ -88,14 +88,14 @@ public class PropControl : MonoBehaviour {
 		
 		var touchSomethingNear = Physics.Raycast(ray, out RaycastHit hit, disguiseDistance, disguiseLayer);
 		if (touchSomethingNear) {
-			var propItemGo = hit.transform;
+			var propItemTransform = hit.transform;
 
-			if (propItemGo.parent != null && propItemGo.parent.tag == "Prop") {
-				propItemGo = propItemGo.parent;
+			if (propItemTransform.parent != null && propItemTransform.parent.tag == "Prop") {
+				propItemTransform = propItemTransform.parent;
 			}
 			
-			if (propItemGo.tag == "Prop") {
-				aimedPropItem = propItemGo.GetComponent<PropItem>();
+			if (propItemTransform.tag == "Prop") {
+				aimedPropItem = propItemTransform.GetComponent<PropItem>();
 			} else {
 				aimedPropItem = null;
 			}
@@ -147,8 +147,7 @@ public class PropControl : MonoBehaviour {
 		right.y = 0;
 		right = right.normalized * moveVector.x;
 
-		var inputDirection = Vector3.ClampMagnitude(forward + right, 1);
-		return inputDirection;
+		return Vector3.ClampMagnitude(forward + right, 1);
 	}
 
 	private Ray GetAimRay() {

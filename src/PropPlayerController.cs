@@ -197,7 +197,7 @@ public class PropPlayerController : MonoBehaviour, IPlayerController, IPropObser
 
     void UpdateTaunting()
     {
-        bool canRunSilenceCountdown = (RoomExtensions.Get<RoomState>(room, RoomProps.RoomState, RoomState.Idle)) == RoomState.RoundRun;
+        bool canRunSilenceCountdown = room.Get(RoomProps.RoomState, RoomState.Idle) == RoomState.RoundRun;
 
         switch (tauntState)
         {

@@ -389,8 +389,8 @@ public class RoomMaster : MonoBehaviour {
         var state = room.Get(RoomProps.RoomState, RoomState.Idle);
         if (team == Team.Props && state == RoomState.RoundRun) {
             var roundRunTime = room.Get(RoomProps.RoundRunTime, 0f);
-            var roundTime = (float) PhotonNetwork.time - roundRunTime;
-            var roundTimeLeft = roomSettings.roundTime - roundTime;
+            var elapsed = (float) PhotonNetwork.time - roundRunTime;
+            var roundTimeLeft = roomSettings.roundTime - elapsed;
             if (roundTimeLeft < roomSettings.overtime) {
                 var overtime = roomSettings.overtime - Mathf.Max(0f, roundTimeLeft);
                 room.Set(RoomProps.RoundRunTime, roundRunTime + overtime);
@@ -548,13 +548,12 @@ public class RoomMaster : MonoBehaviour {
     private MvpInfo SelectMatchMvp() {
         var players = PhotonNetwork.playerList.OrderByDescending(p => p.Get("SM", 0));
         var player = players.First();
-        var mvp = new MvpInfo {
+        return new MvpInfo {
             playerId = player.UserId,
             nickname = player.NickName,
             skin = player.Get<string>("SK"),
             pose = player.Get<string>("PS"),
             weapon = player.Get<string>("WN")
         };
-        return mvp;
     }
 }

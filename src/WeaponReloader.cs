@@ -71,7 +71,7 @@ public abstract class WeaponReloader : MonoBehaviour, IWeaponReloader
 
     public void Interrupt()
     {
-        if (!(reloadingCoroutine is null)) {
+        if (reloadingCoroutine != null) {
             StopCoroutine(reloadingCoroutine);
             reloadingCoroutine = null;
         }
